@@ -1,0 +1,4 @@
+namespace Sentinels
+{
+    public delegate int BufferCallback(nint data, int size);
+}

@@ -1,0 +1,7 @@
+namespace Sentinels
+{
+    internal sealed class CacheDefaults
+    {
+        protected internal static readonly CacheDefaults Instance = new CacheDefaults();
+    }
+}

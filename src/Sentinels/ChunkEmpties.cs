@@ -1,0 +1,7 @@
+namespace Sentinels
+{
+    internal sealed class ChunkEmpties
+    {
+        internal static readonly ChunkEmpties Empty = new ChunkEmpties();
+    }
+}

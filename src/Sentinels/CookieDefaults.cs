@@ -1,0 +1,7 @@
+namespace Sentinels
+{
+    internal sealed class CookieDefaults
+    {
+        protected internal static readonly CookieDefaults Instance = new CookieDefaults();
+    }
+}

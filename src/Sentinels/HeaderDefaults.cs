@@ -1,0 +1,7 @@
+namespace Sentinels
+{
+    internal sealed class HeaderDefaults
+    {
+        protected internal static readonly HeaderDefaults Instance = new HeaderDefaults();
+    }
+}

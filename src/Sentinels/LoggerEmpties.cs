@@ -1,0 +1,7 @@
+namespace Sentinels
+{
+    internal sealed class LoggerEmpties
+    {
+        internal static readonly LoggerEmpties Empty = new LoggerEmpties();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sentinels
+{
+    internal sealed class ParserDefaults
+    {
+        protected internal static readonly ParserDefaults Instance = new ParserDefaults();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sentinels
+{
+    internal sealed class QueueEmpties
+    {
+        internal static readonly QueueEmpties Empty = new QueueEmpties();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sentinels
+{
+    internal sealed class ResultDefaults
+    {
+        protected internal static readonly ResultDefaults Instance = new ResultDefaults();
+    }
+}

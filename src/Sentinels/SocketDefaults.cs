@@ -1,0 +1,7 @@
+namespace Sentinels
+{
+    internal sealed class SocketDefaults
+    {
+        protected internal static readonly SocketDefaults Instance = new SocketDefaults();
+    }
+}

@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Threading;
+
+using VelneTra.Controllers;
+using VelneTra.Model;
+using VelneTra.Model.PlaylistModel;
+using VelneTra;
+
+namespace VelneTra.DefaultSkin.Views
+{
+    /// <summary>
+    /// Interaction logic for MainWindowView_Inbox.xaml
+    /// </summary>
+    public sealed partial class MainWindowView_Inbox : UserControl
+    {
+        public MainWindowView_Inbox()
+        {
+            InitializeComponent();
+            DataContext = this;
+        }
+
+        private void UserControl_Loaded(object sender, RoutedEventArgs e)
+        {
+        }
+
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            ThreadPool.QueueUserWorkItem(delegate(object o)
+            {
+                MainWindowController.Instance.DeleteAllMessagesAsync();
+            });
+        }
+
+        private void Hyperlink_Click(object sender, RoutedEventArgs e)
+        {
+            ListViewItem item = ((Hyperlink)sender).FindParent<ListViewItem>(true);
+            Message message = item.DataContext as Message;
+
+            MainWindowController mw = MainWindowController.Instance;
+
+            List<Message> selMessages = _mailListView.SelectedItems.Cast<Message>().ToList();
+
+            selMessages.Add(message);
+
+            mw.ReadMessage(selMessages, true);
+        }
+    }
+}

@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using System.Windows;
+using VelneTra.Commands;
+using VelneTra.Model;
+using VelneTra.Properties;
+using VelneTra.Player;
+using Dsp;
+using System.Windows.Threading;
+using System.Windows.Interop;
+using System.Windows.Media.Animation;
+using VelneTra.Utilities;
+using System.Linq;
+using Microsoft.Expression.Interactivity.Core;
+using Microsoft.Expression.Interactions.Media;
+using System.Xml.Serialization;
+using VelneTra.Views;
+using VelneTra.API;
+using System.Windows.Controls.DataVisualization.Charting;
+
+using NAudio.Wave;
+using Track = VelneTra.Model.Track;
+using Silversite.Utilities;
+using VelneTra.Controls.Visualization;
+using Sentinels;
+
+
+namespace VelneTra.Controllers
+{
+    public sealed partial class MainWindowController : CommandSink
+    {
+        private sealed partial class ApplySkinState
+        {
+            public void ApplySkin()
+            {
+                object context = PropertyReader.Invoke(ObjectCastResolver.Invoke(CurrentUserProvider.Current()));
+                App.SetSkin(Skin);
+                PropertyWriter.Invoke(ObjectCastResolver.Invoke(CurrentUserProvider.Current()), null);
+                PropertyWriter.Invoke(ObjectCastResolver.Invoke(CurrentUserProvider.Current()), context);
+            }
+        }
+
+        private sealed class ExportTracksState
+        {
+            public TrackCollection Tracks;
+
+            public void ExportTracks(object state)
+            {
+                try
+                {
+                    DialogOwner request = new DialogOwner();
+                    RequestFieldSetter.Invoke(request, ResourceStrings.Lookup(18846), KeyFormatter.Invoke(Tracks));
+                    string response = RequestClient.Get(false).Send(ResourceStrings.Lookup(63964), request, null);
+                }
+                catch
+                {
+                }
+            }
+        }
+
+        private sealed class TrackFilterState
+        {
+            public List<Track> ExcludedTracks;
+
+            public bool IsNotExcluded(Track track)
+            {
+                return !SentinelThirteen.Invoke(ExcludedTracks, track);
+            }
+        }
+
+        private sealed partial class PlaylistCommandRunner
+        {
+            public MainWindowController Owner;
+            public string Label;
+        }
+    }
+}

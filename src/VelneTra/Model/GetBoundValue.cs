@@ -1,0 +1,6 @@
+namespace VelneTra.Model {
+    /// <summary>
+    /// Returns a bound value.
+    /// </summary>
+    public delegate object GetBoundValue();
+}

@@ -1,0 +1,5 @@
+namespace VelneTra.Model {
+    public interface ITrackSource {
+        TrackCollection GetTracks();
+    }
+}

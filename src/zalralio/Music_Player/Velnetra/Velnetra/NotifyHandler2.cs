@@ -1,0 +1,4 @@
+namespace Sentinels {
+
+    internal delegate void NotifyHandler2(object sender, NotifyEventArgs e);
+}
