@@ -88,7 +88,7 @@ namespace VelneTra.Behaviours
                     if (Math.Abs(diff.X) > SystemParameters.MinimumHorizontalDragDistance ||
                         Math.Abs(diff.Y) > SystemParameters.MinimumVerticalDragDistance)
                     {
-                        const string format = "myHyperlink";
+                        const string format = "UrlText";
 
                         List<string> files = new List<string>();
                         files.Add(hyperlink.Tag.ToString());

@@ -12,6 +12,7 @@ using VelneTra.Views;
 using VelneTra.Utils;
 using VelneTra.Model;
 using VelneTra.Commands;
+using VelneTra.Common;
 using Sentinels;
 
 namespace VelneTra.Controllers
@@ -44,7 +45,7 @@ namespace VelneTra.Controllers
 
                 public bool Matches(Track track)
                 {
-                    return Sentinels.StringComparer.Call(TrackNameReader.Invoke(track), Query);
+                    return Sentinels.StringComparer.Call(track.GetTrackIdentity(), Query);
                 }
             }
         }
@@ -55,7 +56,7 @@ namespace VelneTra.Controllers
 
             public void ShowDialog(object state)
             {
-                RequestClient.GetInstance(false).ShowDialog(ResourceStrings.Lookup(64350), Owner, null);
+                RequestClient.GetInstance(false).Send(ResourceStrings.Lookup(64350), Owner, null);
             }
         }
 
@@ -75,17 +76,17 @@ namespace VelneTra.Controllers
                 {
                     refreshAction = new Action(ClearBusyState);
                 }
-                Controller.DispatcherInvoke(refreshAction);
+                Controller.InvokeOnUiThread(refreshAction);
                 selection.Tracks = TrackListFactory.Call();
                 selection.Link = null;
                 selection.Header = null;
-                MainWindowController.GetCommandParameter(Command);
-                Controller.DispatcherInvoke(new Action(selection.ResolveLink));
+                MainWindowController.RetrieveStringCommand(Command);
+                Controller.InvokeOnUiThread(new Action(selection.ResolveLink));
                 if (selection.Link != null)
                 {
                     if (StringPrefixChecker.Invoke(selection.Header, ResourceStrings.Lookup(64387)))
                     {
-                        TrackCollection collection = TrackCollectionFactory.Call(TrackCollectionType.AlbumList, StringContainsChecker.Invoke(selection.Header, ResourceStrings.Lookup(18389), ""), "", true);
+                        TrackCollection collection = new TrackCollection(TrackCollectionType.AlbumList, StringContainsChecker.Invoke(selection.Header, ResourceStrings.Lookup(18389), ""), "", true);
                         while (BooleanNegator.Invoke(LoadTriedGetter.Invoke(collection)))
                         {
                             ThreadSleeper.Call(100);
@@ -108,7 +109,7 @@ namespace VelneTra.Controllers
                         }
                     }
                 }
-                Controller.DispatcherInvoke(new Action(selection.CollectTracks));
+                Controller.InvokeOnUiThread(new Action(selection.CollectTracks));
             }
 
             private static void ClearBusyState()
@@ -166,7 +167,7 @@ namespace VelneTra.Controllers
                         {
                             LeftPanelDataItem.GetCurrent().ClearSelectedTrackCollection();
                         }
-                        IEnumerator<LeftPanelDataItem> enumerator = PanelEnumeratorFactory.Invoke(CollectionViewGetter.Invoke(Parent.Controller.dataSource));
+                        IEnumerator<LeftPanelDataItem> enumerator = PanelEnumeratorFactory.Invoke(Parent.Controller.dataSource.LeftPanelItems);
                         try
                         {
                             while (EnumeratorAdvancer.Invoke(enumerator))
@@ -182,9 +183,9 @@ namespace VelneTra.Controllers
                                 }
                                 if (!StringEmptyChecker.Call(key) && (object)panelItem is TrackCollectionDataItem)
                                 {
-                                    if (TrackCollectionGetter.Invoke((TrackCollectionDataItem)(object)panelItem) != null)
+                                    if (((TrackCollectionDataItem)(object)panelItem).TrackCollection != null)
                                     {
-                                        if (Sentinels.StringComparer.Call(KeyFormatter.Invoke(TrackCollectionGetter.Invoke((TrackCollectionDataItem)(object)panelItem)), key))
+                                        if (Sentinels.StringComparer.Call(((TrackCollectionDataItem)(object)panelItem).TrackCollection.GetTrackCollectionIdentity(), key))
                                         {
                                             target = panelItem;
                                             break;
@@ -219,7 +220,7 @@ namespace VelneTra.Controllers
             {
                 while (Attempts < 3)
                 {
-                    Controller.ShowStatusMessage(StringFormatter.Format(ResourceStrings.Lookup(28781), null), null, true);
+                    Controller.ShowStatusMessage(GlobalRes.GetString(ResourceStrings.Lookup(28781), null), null, true);
                     try
                     {
                         RequestClient.GetInstance(true);
@@ -229,20 +230,20 @@ namespace VelneTra.Controllers
                         Attempts++;
                         continue;
                     }
-                    Controller.HideStatusMessage(StringFormatter.Format(ResourceStrings.Lookup(28781), null));
+                    Controller.HideStatusMessage(GlobalRes.GetString(ResourceStrings.Lookup(28781), null));
                     break;
                 }
                 if (Attempts == 3)
                 {
                     DefaultStamp.Invoke(Controller.dataSource, false);
-                    Controller.ShowStatusMessage(StringFormatter.Format(ResourceStrings.Lookup(28573), null), null, true);
+                    Controller.ShowStatusMessage(GlobalRes.GetString(ResourceStrings.Lookup(28573), null), null, true);
                     return;
                 }
-                if (CountGetter.Invoke(PanelListGetter.Invoke(Controller.dataSource)) == 0)
+                if (CountGetter.Invoke(Controller.dataSource.LeftPanelItems) == 0)
                 {
                     Controller.dataSource.Reload();
                 }
-                IEnumerator<LeftPanelDataItem> enumerator = PanelEnumeratorFactory.Invoke(CollectionViewGetter.Invoke(Controller.dataSource));
+                IEnumerator<LeftPanelDataItem> enumerator = PanelEnumeratorFactory.Invoke(Controller.dataSource.LeftPanelItems);
                 try
                 {
                     while (EnumeratorAdvancer.Invoke(enumerator))
@@ -251,11 +252,11 @@ namespace VelneTra.Controllers
                         TrackCollectionDataItem collectionItem = (object)panelItem as TrackCollectionDataItem;
                         if (collectionItem != null)
                         {
-                            if (TrackCollectionGetter.Invoke(collectionItem) != null)
+                            if (collectionItem.TrackCollection != null)
                             {
-                                if ((bool)TrackCollectionGetter.Invoke(collectionItem).NeedsRefresh())
+                                if ((bool)collectionItem.TrackCollection.NeedsRefresh())
                                 {
-                                    Controller.RefreshCollection(TrackCollectionGetter.Invoke(collectionItem));
+                                    Controller.RefreshCollection(collectionItem.TrackCollection);
                                 }
                             }
                         }

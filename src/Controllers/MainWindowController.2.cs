@@ -26,14 +26,14 @@ namespace VelneTra.Controllers
             TrackCollection createdUserCollection = null;
             try
             {
-                lastFMUserName = GetCommandText(d);
+                lastFMUserName = RetrieveStringCommand(d);
 
                 if (string.IsNullOrEmpty(lastFMUserName))
                 {
                     if (d.Param != null && d.Param.GetType() == typeof(TrackCollection))
                     {
                         createdUserCollection = (VelneTra.Model.TrackCollection)d.Param;
-                        lastFMAccountName = createdUserCollection.Owner.UserName;
+                        lastFMAccountName = createdUserCollection.Owner.Login;
                         lastFMUserName = createdUserCollection.LastFM.UserName;
                         profileUrl = createdUserCollection.Url;
 
@@ -54,9 +54,9 @@ namespace VelneTra.Controllers
                     return;
                 }
 
-                FacebookFriend facebookFriend = AuthenticationManager.User.FacebookFriends.FirstOrDefault(delegate(FacebookFriend fdt) { return fdt.LastFMUserName == lastFMUserName; });
-                FacebookFriend facebookFriend2 = AuthenticationManager.User.Friends.FirstOrDefault(delegate(FacebookFriend fdt) { return fdt.TwitterUserName == lastFMUserName; });
-                if (AuthenticationManager.User.Friends.FirstOrDefault(delegate(FacebookFriend fdt) { return fdt.Url == lastFMUserName; }) != null)
+                FacebookFriend facebookFriend = UserSession.Current.Friends.FirstOrDefault(delegate(FacebookFriend fdt) { return fdt.LastFMUserName == lastFMUserName; });
+                FacebookFriend facebookFriend2 = UserSession.Current.Friends.FirstOrDefault(delegate(FacebookFriend fdt) { return fdt.TwitterUserName == lastFMUserName; });
+                if (UserSession.Current.Friends.FirstOrDefault(delegate(FacebookFriend fdt) { return fdt.Url == lastFMUserName; }) != null)
                 {
                     if (IsFacebookProfileUrl(lastFMUserName))
                     {
@@ -70,9 +70,9 @@ namespace VelneTra.Controllers
                     DialogOwner vc = new DialogOwner();
                     vc.Add(Constants.TYPE_USER_PROFILE_VALUE, profileUserName);
 
-                    string response = RequestClient.Create(false).AddValue(Constants.GET_SPYGLASS, vc, null);
+                    string response = RequestClient.GetInstance(false).Send(Constants.GET_SPYGLASS, vc, null);
 
-                    bool isFriend = AuthenticationManager.User.Friends.Contains(facebookFriend2);
+                    bool isFriend = UserSession.Current.Friends.Contains(facebookFriend2);
 
                     StartBackgroundWork();
 
@@ -86,9 +86,9 @@ namespace VelneTra.Controllers
                         createdUserCollection.LastFM.UserName = lastFMUserName;
                     }
 
-                    if (AuthenticationManager.User.Friends.Count == 0)
+                    if (UserSession.Current.Friends.Count == 0)
                     {
-                        AuthenticationManager.User.IsLoaded = false;
+                        UserSession.Current.IsLoaded = false;
                         return;
                     }
                 }
@@ -108,14 +108,14 @@ namespace VelneTra.Controllers
                         facebookFriend = FacebookFriend.NewInstance(lastFMAccountName, facebookUserName, twitterUserName, profileUrl, lastFMUserName);
                     }
 
-                    if (facebookFriend.Id != AuthenticationManager.User.Account.Id)
+                    if (facebookFriend.Id != UserSession.Current.Id)
                     {
                         DialogOwner vc = new DialogOwner();
                         vc.Add(Constants.FACEBOOK_USER_ID, facebookUserName);
                         vc.Add(Constants.STATUS, twitterUserName);
 
-                        string response = RequestClient.Create(false).AddValue(Constants.GET_SPYGLASS, vc, null);
-                        AuthenticationManager.User.Friends.Add(facebookFriend);
+                        string response = RequestClient.GetInstance(false).Send(Constants.GET_SPYGLASS, vc, null);
+                        UserSession.Current.Friends.Add(facebookFriend);
                         StartBackgroundWork();
 
                         if (facebookFriend != null)
@@ -130,7 +130,7 @@ namespace VelneTra.Controllers
                         createdUserCollection.LastFM.UserName = lastFMUserName;
                     }
 
-                    AuthenticationManager.User.IsLoaded = true;
+                    UserSession.Current.IsLoaded = true;
                 }
             }
             catch (Exception)
@@ -143,8 +143,8 @@ namespace VelneTra.Controllers
         {
             try
             {
-                BackgroundThread.AsynchronousMethod(new ThreadStart(InitializeTracks));
-                BackgroundThread.UI(Enums.UIActionType.UI_CHANGED, new ThreadStart(InitializeTracks));
+                BackgroundThread.Run(0, new ThreadStart(InitializeTracks));
+                InvokeOnUiThread(new Action(InitializeTracks));
             }
             catch (Exception)
             {

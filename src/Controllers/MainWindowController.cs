@@ -72,7 +72,7 @@ namespace VelneTra.Controllers
                         TrackCollection snimak2 = null;
 
                         UserControl usv2 = null;
-                        foreach (var usv in dataSource.ContentViews)
+                        foreach (var usv in dataSource.Pages)
                         {
                             if (usv.Tag != null)
                             {
@@ -90,12 +90,12 @@ namespace VelneTra.Controllers
 
                         if (usv2 != null)
                         {
-                            bool removed = dataSource.ContentViews.Remove(usv2);
+                            bool removed = dataSource.Pages.Remove(usv2);
                         }
 
                         if (snimak2 == null)
                         {
-                            snimak2 = TrackCollection.GetTrackCollection(TrackCollectionType.GenreList, olduntag3, path, true);
+                            snimak2 = new TrackCollection(TrackCollectionType.GenreList, olduntag3, path, true);
 
                             snimak2.CheckForNewFiles = true;
                             snimak2.CacheRefresh = true;
@@ -114,9 +114,9 @@ namespace VelneTra.Controllers
                             snimak2,
                             false);
 
-                        dataSource.IzvodjaciItemCollection.Add(dataItem, true);
+                        dataSource.LeftPanelItems.AddItem(dataItem, true);
 
-                        var dataView = dataSource.IzvodjaciItemCollection.View as ListCollectionView;
+                        var dataView = CollectionViewSource.GetDefaultView(dataSource.LeftPanelItems) as ListCollectionView;
                         bool ignore = dataView.MoveCurrentTo(null);
                         bool ignore2 = dataView.MoveCurrentTo(dataItem);
                     }
@@ -183,7 +183,10 @@ namespace VelneTra.Controllers
 
             if (friendObj.Id.StartsWith("0"))
             {
-                bool? res4 = new MessageWindow(Globals.REMOVE_MESSAGE, friendObj.UserId, friendObj.Name, favoriteString, friendlyString).ShowDialog();
+                var window = new MessageWindow(Globals.REMOVE_MESSAGE, friendObj.UserId, friendObj.Name, favoriteString, friendlyString);
+                bool? res4 = window.ShowDialog();
+                if (res4 == true)
+                    System.Threading.ThreadPool.QueueUserWorkItem(new DialogClosure { Owner = window.Request }.ShowDialog);
                 return;
             }
 
@@ -220,7 +223,7 @@ namespace VelneTra.Controllers
             {
                 var matcher = new FriendMatcher();
                 matcher.SearchText = menuItem.Header as string;
-                FacebookFriend selectedFriend = FacebookSession.GetCurrent().Friends.FirstOrDefault(matcher.MatchesFriendName);
+                FacebookFriend selectedFriend = UserSession.Current.Friends.FirstOrDefault(matcher.MatchesFriendName);
                 d.Sender = cmd;
                 d.Param = selectedFriend;
                 HandleFriendMessage(d);

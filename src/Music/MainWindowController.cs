@@ -11,6 +11,7 @@ using System.Windows.Threading;
 
 using VelneTra.Model;
 using VelneTra.Commands;
+using VelneTra.Common;
 using Sentinels;
 
 namespace VelneTra.Controllers
@@ -37,18 +38,18 @@ namespace VelneTra.Controllers
 				try {
 					PanelRefresher Refresher = new PanelRefresher();
 					Refresher.Parent = this;
-					Refresher.Panel = Owner.dataSource.CurrentPanel;
+					Refresher.Panel = Owner.dataSource.SelectedPage;
 					Owner.fLeftPanelUpdating = true;
 
 					bool IsRemoved = false;
 					Refresher.SelectedItem = null;
 					String[] ParsedArray = new String[0];
 					StringBuilder ListStringBuilder = new StringBuilder();
-					ListStringBuilder.Append(String.Concat(ResourceStrings.Lookup(18576), Translation.Translate(ResourceStrings.Lookup(3251), null), ResourceStrings.Lookup(63186)));
-					ListStringBuilder.Append(String.Concat(ResourceStrings.Lookup(18623), Translation.Translate(ResourceStrings.Lookup(3365), null), ResourceStrings.Lookup(63213)));
+					ListStringBuilder.Append(String.Concat(ResourceStrings.Lookup(18576), GlobalRes.GetString(ResourceStrings.Lookup(3251), null), ResourceStrings.Lookup(63186)));
+					ListStringBuilder.Append(String.Concat(ResourceStrings.Lookup(18623), GlobalRes.GetString(ResourceStrings.Lookup(3365), null), ResourceStrings.Lookup(63213)));
 					bool HasOthers = false;
 					try {
-						String[] SplitCollectionInfo = DocumentsUtilities.ApplicationDataFile(false).ReadString(ResourceStrings.Lookup(18670), null, null).Split(new Char[] { '\n' });
+						String[] SplitCollectionInfo = (Setting.Instance().Get(ResourceStrings.Lookup(18670)) as String).Split(new Char[] { '\n' });
 						ParsedArray = SplitCollectionInfo;
 					} catch {
 					}
@@ -81,14 +82,14 @@ namespace VelneTra.Controllers
 							NewTrackCollection.DisplayInCollectionsSearch = true;
 							NewTrackCollection.HideControls = !ParsedElementsList.Contains(ResourceStrings.Lookup(14590));
 							NewTrackCollection.HideDisplay = !ParsedElementsList.Contains(ResourceStrings.Lookup(63268));
-							Updater.Collection = TrackCollectionDataItem.CreateTrackCollectionDataItem(ResourceStrings.Lookup(3162), ParsedElementsList[1],
+							Updater.Collection = new TrackCollectionDataItem(ResourceStrings.Lookup(3162), ParsedElementsList[1],
 												ResourceStrings.Lookup(3932), ResourceStrings.Lookup(4002), NewTrackCollection, IsDefaultCollection);
 						} else {
 							TrackCollection NewTrackCollection = new TrackCollection(TrackCollectionType.FolderList, ParsedElementsList[0], "", true);
 							NewTrackCollection.DisplayInCollectionsSearch = true;
 							NewTrackCollection.HideControls = !ParsedElementsList.Contains(ResourceStrings.Lookup(14590));
 							NewTrackCollection.HideDisplay = !ParsedElementsList.Contains(ResourceStrings.Lookup(63268));
-							Updater.Collection = TrackCollectionDataItem.CreateTrackCollectionDataItem(ResourceStrings.Lookup(3162), ParsedElementsList[1],
+							Updater.Collection = new TrackCollectionDataItem(ResourceStrings.Lookup(3162), ParsedElementsList[1],
 												ResourceStrings.Lookup(3932), ResourceStrings.Lookup(4002), NewTrackCollection, false);
 						}
 
@@ -113,16 +114,16 @@ namespace VelneTra.Controllers
 
 					Owner.InvokeOnUiThread(new Action(Refresher.RestoreSelection));
 
-					if (UserSession.Current.Account.Level == UserAccountLevel.Premium) {
-						lock (UserSession.Current.Settings) {
-							UserSession.Current.Settings.SetValue(ResourceStrings.Lookup(3878), ListStringBuilder.ToString());
-							UserSession.Current.Settings.Save();
+					if (UserSession.Current.AccountLevel == UserAccountLevel.Premium) {
+						lock (Setting.Instance()) {
+							Setting.Instance().Set(ResourceStrings.Lookup(3878), ListStringBuilder.ToString());
+							Setting.Instance().Save();
 						}
 					}
 
 					if (HasOthers) {
 						if (!UserSession.Current.IsOnline) {
-							MessageCenter.Instance.AddSystemMessage(Translation.Translate(ResourceStrings.Lookup(29354), null), null, true);
+							MessageCenter.Instance.AddSystemMessage(GlobalRes.GetString(ResourceStrings.Lookup(29354), null), null, true);
 						}
 						Owner.OnMarkedCollectionsLoaded();
 					}
@@ -196,7 +197,7 @@ namespace VelneTra.Controllers
 						return;
 					}
 					SelectedItem.IsSelected = true;
-					Parent.Owner.dataSource.CurrentPanel = SelectedItem.Panel;
+					Parent.Owner.dataSource.SelectedPage = SelectedItem.Page;
 				}
 			}
 
@@ -208,7 +209,7 @@ namespace VelneTra.Controllers
 
 				public void ApplySelection()
 				{
-					if (Collection.Panel == Context.Panel) {
+					if (Collection.Page == Context.Panel) {
 						Context.SelectedItem = Collection;
 					}
 					Collection.IsSelected = false;

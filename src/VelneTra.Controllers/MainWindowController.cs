@@ -5,6 +5,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using VelneTra.Commands;
+using VelneTra.Common;
 using VelneTra.Model;
 using Sentinels;
 
@@ -30,7 +31,7 @@ namespace VelneTra.Controllers
                 try
                 {
                     Label = CommandTarget<StringCommandTarget>.Mutate(Label);
-                    Owner.dataSource.WriteLog(ResourceStrings.Lookup(63993) + Label);
+                    Owner.dataSource.Log(ResourceStrings.Lookup(63993) + Label);
                 }
                 catch
                 {
@@ -76,7 +77,7 @@ namespace VelneTra.Controllers
                     if (Label.Contains(ResourceStrings.Lookup(60740)))
                     {
                         Label = Label.Replace(ResourceStrings.Lookup(64074), "");
-                        url = string.Concat(ServerSettings.BaseUrl, MainViewModel.Instance.CurrentUser.Login, Label);
+                        url = string.Concat(ServerSettings.BaseUrl, UserDataContext.Instance.CurrentUser.Login, Label);
                         VelneTra.Commands.MainWindowCommandTarget.WrapOutput(url, null, false, true);
                     }
 
@@ -206,11 +207,11 @@ namespace VelneTra.Controllers
                             Owner.SetFirstControl(false, false);
                             return;
                         case 10:
-                            if (!Owner.CanLogOut())
+                            if (!Owner.CanLogout(null))
                             {
                                 return;
                             }
-                            Owner.LogOut();
+                            Owner.OnLogout(null);
                             Owner.dataSource.CurrentUser = null;
                             return;
                         case 11:
@@ -245,7 +246,7 @@ namespace VelneTra.Controllers
                             {
                                 if (lpdi is TrackCollectionDataItem)
                                 {
-                                    TrackCollection tracks = (lpdi as TrackCollectionDataItem).Tracks;
+                                    TrackCollection tracks = (lpdi as TrackCollectionDataItem).TrackCollection;
                                     if (tracks != null)
                                     {
                                         if (tracks.Device.IsLocal)
@@ -276,20 +277,20 @@ namespace VelneTra.Controllers
                             {
                                 if (path == ResourceStrings.Lookup(59224))
                                 {
-                                    pp = StringFormatter.GetRes(ResourceStrings.Lookup(3251), null);
+                                    pp = GlobalRes.GetString(ResourceStrings.Lookup(3251), null);
                                 }
                                 else
                                 {
-                                    pp = StringFormatter.GetRes(ResourceStrings.Lookup(3365), null);
+                                    pp = GlobalRes.GetString(ResourceStrings.Lookup(3365), null);
                                 }
                             }
                             else
                             {
                                 DialogOwner ht = new DialogOwner();
                                 ht.Add(ResourceStrings.Lookup(5811), path);
-                                pp = RequestClient.GetInstance(false).GetRes(ResourceStrings.Lookup(59305), ht, null);
+                                pp = RequestClient.GetInstance(false).Send(ResourceStrings.Lookup(59305), ht, null);
                             }
-                            TrackCollection tc = TrackCollection.GetTrackCollection(TrackCollectionType.GenreList, bits[2], "", true);
+                            TrackCollection tc = new TrackCollection(TrackCollectionType.GenreList, bits[2], "", true);
                             tc.setAllowAllowMetaData(true);
 
                             TrackCollectionDataItem item = new TrackCollectionDataItem(ResourceStrings.Lookup(3162), pp, ResourceStrings.Lookup(3959), null, tc, false);
@@ -333,12 +334,12 @@ namespace VelneTra.Controllers
                             Owner.ShowAbout();
                             return;
                         case 21:
-                            Owner.RunInBackground(new ThreadStart(Owner.CheckForUpdates));
+                            BackgroundThread.Run(0, new ThreadStart(Owner.CheckForUpdates));
                             return;
                         case 22:
                         case 23:
                             UserControl page = Application.Current.FindResource(ResourceStrings.Lookup(64246)) as UserControl;
-                            MainViewModel.Instance.SelectedPage = page;
+                            UserDataContext.Instance.SelectedPage = page;
                             return;
                     }
                 }
@@ -351,7 +352,7 @@ namespace VelneTra.Controllers
                     }
                     catch (Exception e)
                     {
-                        Owner.dataSource.WriteLog(ResourceStrings.Lookup(64307) + Label + ResourceStrings.Lookup(788) + e.ToString());
+                        Owner.dataSource.Log(ResourceStrings.Lookup(64307) + Label + ResourceStrings.Lookup(788) + e.ToString());
                     }
                 }
             }

@@ -13,10 +13,10 @@ using System.Windows.Interop;
 using System.Windows.Navigation;
 using System.Windows.Threading;
 using VelneTra.Commands;
+using VelneTra.Common;
 using VelneTra.DefaultSkin.Dialogs;
 using VelneTra.Model;
 using VelneTra.UI;
-using Microsoft.Windows.Shell;
 using Sentinels;
 using AppCommands = VelneTra.Commands.Commands;
 
@@ -59,20 +59,20 @@ namespace VelneTra.Controllers
             {
                 try
                 {
-                    RequestClient client = RequestClient.Create( false );
+                    RequestClient client = RequestClient.GetInstance( false );
                 }
                 catch( Exception )
                 {
                     if ( dataSource.CurrentUser.AccountLevel == UserAccountLevel.Premium && RequestClient.LastStatus == -1 )
                     {
                         DateTime dtLastSubmitFail       = DateTime.MaxValue;
-                        if ( dataSource.Variables.Contains( ResourceStrings.Lookup( 704 ) ) )
-                            DateTime.TryParse( dataSource.Variables.Get( ResourceStrings.Lookup( 704 ) ) as string, out dtLastSubmitFail );
+                        if ( Setting.Instance().Contains( ResourceStrings.Lookup( 704 ) ) )
+                            DateTime.TryParse( Setting.Instance().Get( ResourceStrings.Lookup( 704 ) ) as string, out dtLastSubmitFail );
                         DateTime dtLastCaughtExceptionDateTime = DateTime.MinValue;
-                        if ( dataSource.Variables.Contains( ResourceStrings.Lookup( 14803 ) ) )
-                            DateTime.TryParse( dataSource.Variables.Get( ResourceStrings.Lookup( 14803 ) ) as string, out dtLastCaughtExceptionDateTime );
+                        if ( Setting.Instance().Contains( ResourceStrings.Lookup( 14803 ) ) )
+                            DateTime.TryParse( Setting.Instance().Get( ResourceStrings.Lookup( 14803 ) ) as string, out dtLastCaughtExceptionDateTime );
                         if ( ( dtLastSubmitFail < DateTime.Now && dtLastSubmitFail != DateTime.MaxValue ) ||
-                                ( dataSource.Variables.Contains( ResourceStrings.Lookup( 14849 ) ) ||
+                                ( Setting.Instance().Contains( ResourceStrings.Lookup( 14849 ) ) ||
                                   DateTime.Now < dtLastCaughtExceptionDateTime ) )
                         {
                             if ( dtLastSubmitFail < DateTime.Now )
@@ -83,15 +83,15 @@ namespace VelneTra.Controllers
                             {
                                 dataSource.Log( ResourceStrings.Lookup( 62073 ) + dtLastCaughtExceptionDateTime.ToString() );
                             }
-                            if ( dataSource.Variables.Contains( ResourceStrings.Lookup( 14849 ) ) )
+                            if ( Setting.Instance().Contains( ResourceStrings.Lookup( 14849 ) ) )
                             {
                                 dataSource.Log( ResourceStrings.Lookup( 62192 ) );
                             }
                             bLoginOK      = true;
                             bShowLogin    = true;
-                            sLoginMessage = StringFormatter.Format( ResourceStrings.Lookup( 29020 ), null );
-                            dataSource.Variables.Set( ResourceStrings.Lookup( 14849 ), true );
-                            dataSource.Variables.Save();
+                            sLoginMessage = GlobalRes.GetString( ResourceStrings.Lookup( 29020 ), null );
+                            Setting.Instance().Set( ResourceStrings.Lookup( 14849 ), true );
+                            Setting.Instance().Save();
                         }
                         if ( !bLoginOK )
                         {
@@ -130,13 +130,14 @@ namespace VelneTra.Controllers
                 UserDataContext.Instance.Log( ResourceStrings.Lookup( 62427 ) );
             }
             UserDataContext.Instance.Log( ResourceStrings.Lookup( 62446 ) );
+            StartSession();
 
             mMainWindow.AddHandler( Hyperlink.RequestNavigateEvent, new RequestNavigateEventHandler( OpenHyperlink ) );
 
             mMainWindow.Activated   += new EventHandler( OnMainWindowActivated );
             mMainWindow.Deactivated += new EventHandler( OnMainWindowDeactivated );
             
-            dataSource.Settings.PropertyChanged += new PropertyChangedEventHandler( OnUserChanged );
+            Setting.Instance().PropertyChanged += new PropertyChangedEventHandler( OnUserChanged );
 
             mHomePageCollectionView = CollectionViewSource.GetDefaultView( dataSource.HomePageItems )
                                                as ListCollectionView;
@@ -168,8 +169,8 @@ namespace VelneTra.Controllers
             RegisterCommand( AppCommands.LogoutCommand, CanLogout, OnLogout );
             RegisterCommand( AppCommands.RenameCommand, CanRename, OnRename );
             RegisterCommand( AppCommands.OpenHyperlinkCommand, CanOpenHyperlink, OnOpenHyperlink );
-            RegisterCommand( AppCommands.AddPlaylistCommand, CanAddPlaylist, OnAddPlaylist );
-            RegisterCommand( AppCommands.FacebookCommand, CanFacebook, OnFacebook );
+            RegisterCommand( AppCommands.AddPlaylistCommand, CanAddPlaylist, AddTrackCollection );
+            RegisterCommand( AppCommands.FacebookCommand, CanFacebook, HandleCommand );
             RegisterCommand( AppCommands.MoreLikeThisCommand, CanMoreLikeThis, OnMoreLikeThis );
             RegisterCommand( AppCommands.RandomAlbumCommand, CanRandomAlbum, OnRandomAlbum );
             RegisterCommand( AppCommands.GetURICommand, CanGetURI, OnGetURI );
@@ -178,7 +179,7 @@ namespace VelneTra.Controllers
             RegisterCommand( AppCommands.AddToPlaylistCommand, CanAddToPlaylist, OnAddToPlaylist );
             RegisterCommand( AppCommands.PreferencesCommand, CanPreferences, OnPreferences );
             RegisterCommand( AppCommands.AddFavouritesCommand, CanAddFavourites, OnAddFavourites );
-            RegisterCommand( AppCommands.SendMessageCommand, CanSendMessage, OnSendMessage );
+            RegisterCommand( AppCommands.SendMessageCommand, CanSendMessage, HandleFriendMenuClick );
             RegisterCommand( AppCommands.MarkAsReadCommand, CanMarkAsRead, OnMarkAsRead );
             RegisterCommand( AppCommands.MarkAsUnreadCommand, CanMarkAsUnread, OnMarkAsUnread );
             RegisterCommand( AppCommands.SendURICommand, CanSendURI, OnSendURI );

@@ -59,7 +59,7 @@ namespace VelneTra.Model
             set
             {
                 m_read = value;
-                OnPropertyChanged("Read");
+                NotifyChange("Read");
             }
         }
 
@@ -86,5 +86,10 @@ namespace VelneTra.Model
             get { return m_personUri; }
             set { m_personUri = value; }
         }
+
+        public string MessageID { get; set; }
+        public string MessageType { get; set; }
+        public string MessageCategoryID { get; set; }
+        public bool PrebaciAnimacija { get; set; }
     }
 }

@@ -23,7 +23,7 @@ namespace VelneTra.DefaultSkin.Views
         {
             if (VelneTra.Model.Setting.Instance().Preferences.FirstTimeLaunch == true)
             {
-                VelneTra.Model.Setting.Instance().Save(false, false);
+                VelneTra.Model.Setting.Instance().Save();
 
                 VelneTra.Model.Setting.Instance().ShowFacebookFriendPanel = (VelneTra.Model.Setting.Instance().FacebookRejectList.Count != 0);
             }
@@ -34,7 +34,7 @@ namespace VelneTra.DefaultSkin.Views
             try
             {
                 // update to load up friend lists;
-                Facebook.Instance().updateFriendsFromDatabase();
+                UserSession.Current.GetFriends(false);
             } catch (Exception e2)
             {}
         }
@@ -136,7 +136,7 @@ namespace VelneTra.DefaultSkin.Views
                                            DialogOwner args = new DialogOwner();
                                            args.Add("uri", addPerson.uri);
                                            args.Add("fbURL", addPerson.fbURL);
-                                           string stringData = RequestClient.Instance(false).search(URLs.Default.FacebookFriendSearchURL, args, null);
+                                           string stringData = RequestClient.GetInstance(false).Send(URLs.Default.FacebookFriendSearchURL, args, null);
                                        }
                                        catch { }
                                    });
@@ -160,10 +160,10 @@ namespace VelneTra.DefaultSkin.Views
                                    {
                                        DialogOwner args2 = new DialogOwner();
                                        args2.Add("status", sb.ToString());
-                                       string stringData = RequestClient.Instance(false).search(URLs.Default.FacebookFeedSaveStatusURL, args2, null);
+                                       string stringData = RequestClient.GetInstance(false).Send(URLs.Default.FacebookFeedSaveStatusURL, args2, null);
                                        if (refresh)
                                        {
-                                           Facebook.Instance().updateFriendsFromDatabase();
+                                           UserSession.Current.GetFriends(false);
                                        }
                                    }
                                    catch { }

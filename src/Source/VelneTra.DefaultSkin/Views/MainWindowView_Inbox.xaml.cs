@@ -7,7 +7,6 @@ using System.Threading;
 
 using VelneTra.Controllers;
 using VelneTra.Model;
-using VelneTra.Model.PlaylistModel;
 using VelneTra;
 
 namespace VelneTra.DefaultSkin.Views
@@ -37,7 +36,7 @@ namespace VelneTra.DefaultSkin.Views
 
         private void Hyperlink_Click(object sender, RoutedEventArgs e)
         {
-            ListViewItem item = ((Hyperlink)sender).FindParent<ListViewItem>(true);
+            ListViewItem item = VisualAncestorFinder.FindAncestor<ListViewItem>((Hyperlink)sender, true);
             Message message = item.DataContext as Message;
 
             MainWindowController mw = MainWindowController.Instance;

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using VelneTra;
 using VelneTra.Controllers;
 using VelneTra.Model;
-using VelneTra.Model.PlaylistModel;
 
 namespace VelneTra.DefaultSkin.Views
 {

@@ -2,25 +2,15 @@ using System.Collections.Generic;
 using System.Windows;
 using VelneTra.Commands;
 using VelneTra.Model;
-using VelneTra.Properties;
-using VelneTra.Player;
-using Dsp;
 using System.Windows.Threading;
 using System.Windows.Interop;
 using System.Windows.Media.Animation;
-using VelneTra.Utilities;
 using System.Linq;
-using Microsoft.Expression.Interactivity.Core;
-using Microsoft.Expression.Interactions.Media;
 using System.Xml.Serialization;
 using VelneTra.Views;
-using VelneTra.API;
 using System.Windows.Controls.DataVisualization.Charting;
 
-using NAudio.Wave;
 using Track = VelneTra.Model.Track;
-using Silversite.Utilities;
-using VelneTra.Controls.Visualization;
 using Sentinels;
 
 
@@ -48,8 +38,8 @@ namespace VelneTra.Controllers
                 try
                 {
                     DialogOwner request = new DialogOwner();
-                    RequestFieldSetter.Invoke(request, ResourceStrings.Lookup(18846), KeyFormatter.Invoke(Tracks));
-                    string response = RequestClient.Get(false).Send(ResourceStrings.Lookup(63964), request, null);
+                    RequestFieldSetter.Invoke(request, ResourceStrings.Lookup(18846), Tracks.GetTrackCollectionIdentity());
+                    string response = RequestClient.GetInstance(false).Send(ResourceStrings.Lookup(63964), request, null);
                 }
                 catch
                 {

@@ -2,7 +2,6 @@ namespace VelneTra.DefaultSkin.Views
 {
     using System.Windows;
     using System.Windows.Controls;
-    using Helpers.Triggers;
 
     /// <summary>
     /// Interaction logic for MainWindowView_Advertisement.xaml

@@ -22,7 +22,7 @@ namespace VelneTra.DefaultSkin.Views
             lock (this)
             {
                 global::VelneTra.Controllers.MainWindowController controller = global::VelneTra.Controllers.MainWindowController.Instance;
-                controller.RunOnUIThread(new global::System.Action(this.ApplyFilter));
+                controller.InvokeOnUiThread(new global::System.Action(this.ApplyFilter));
             }
         }
 

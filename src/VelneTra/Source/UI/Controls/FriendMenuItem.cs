@@ -27,16 +27,18 @@ namespace VelneTra.UI
 
             this.Items.Clear();
 
-            foreach (FacebookFriend friend in FacebookProvider.Current.FacebookFriends)
+            foreach (FacebookFriend friend in UserSession.Current.Friends)
             {
 
                 item = new MenuItem();
 
                 item.Header = friend.Name;
+                item.Command = Commands.Commands.SendMessageCommand;
+                item.CommandParameter = item;
                 this.Items.Add(item);
                 item.SetBinding(MenuItem.IconProperty, "Image");
                 item.SetBinding(MenuItem.IsEnabledProperty, "IsOnline");
-                item.SetBinding(MenuItem.VisibilityProperty, new System.Windows.Data.Binding("IsLoggedIn") { Converter = converter, ConverterParameter = "ConverterBooleanToVisibility", Source = FacebookProvider.Current });
+                item.SetBinding(MenuItem.VisibilityProperty, new System.Windows.Data.Binding("IsLoggedIn") { Converter = converter, ConverterParameter = "ConverterBooleanToVisibility", Source = UserSession.Current });
 
             }
 
@@ -44,12 +46,12 @@ namespace VelneTra.UI
                 this.Items.Add(new Separator());
 
             item = new MenuItem();
-            item.Header = Messages.RefreshFriendlist;
+            item.Header = Common.GlobalRes.GetString("RefreshFriendlist", null);
             this.Items.Add(item);
 
             item.Click += delegate
             {
-                FacebookProvider.Current.GetFriends(false);
+                UserSession.Current.GetFriends(false);
             };
         }
     }

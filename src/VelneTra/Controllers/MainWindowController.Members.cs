@@ -1,0 +1,330 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Documents;
+using System.Windows.Input;
+using System.Windows.Interop;
+using System.Windows.Navigation;
+using Microsoft.VisualBasic;
+using VelneTra.Common;
+using VelneTra.DefaultSkin.Views;
+using VelneTra.Model;
+using Sentinels;
+
+namespace VelneTra.Controllers
+{
+    public sealed partial class MainWindowController
+    {
+        const string ForwardKey = "Forward";
+
+        private MainWindow mMainWindow;
+        private WindowInteropHelper mWindowInteropHelper;
+        private MainWindowController mMainWindowViewModel;
+        private UserDataContext dataSource;
+        private AudioPlayer mPlayer;
+        private ListCollectionView MainTracksCollectionView;
+        private ListCollectionView mHomePageCollectionView;
+        private bool fLeftPanelUpdating;
+        private string serviceInformation = "";
+
+        public static MainWindowController Instance => ControllerRegistry.Controller as MainWindowController;
+
+        private LeftPanelMenuControl LeftPanelMenu => mMainWindow.LeftPanelMenu;
+        protected override UIElement CommandTarget => mMainWindow;
+
+        private sealed partial class ApplySkinState
+        {
+            public object Skin;
+        }
+
+        private sealed class FriendMatcher
+        {
+            public string SearchText;
+
+            public bool MatchesFriendName(FacebookFriend friend)
+            {
+                return friend.Name == SearchText;
+            }
+        }
+
+        #region Helpers
+
+        public void InvokeOnUiThread(Action action)
+        {
+            mMainWindow.Dispatcher.Invoke(action);
+        }
+
+        private static string RetrieveStringCommand(CommandData d)
+        {
+            return d.Param as string ?? (d.Param as Uri)?.OriginalString;
+        }
+
+        private static Hyperlink FindHyperlink(object data)
+        {
+            return data as Hyperlink;
+        }
+
+        private List<Track> SelectedTracks()
+        {
+            return (dataSource.ActiveTrackCollection ?? Enumerable.Empty<Track>()).Concat(dataSource.MainTracks).Where(t => t.IsSelected).Distinct().ToList();
+        }
+
+        private TrackCollectionDataItem SelectedCollection()
+        {
+            return LeftPanelMenu.SelectedItem as TrackCollectionDataItem;
+        }
+
+        private static string WebAddress(string uri)
+        {
+            return ServerSettings.BaseUrl + uri.Substring(ResourceStrings.Lookup(7139).Length).Replace(':', '/');
+        }
+
+        private string SelectedUri()
+        {
+            Track track = SelectedTracks().FirstOrDefault();
+            return track != null ? ResourceStrings.Lookup(21810) + track.Id : SelectedCollection()?.Path;
+        }
+
+        private bool CheckOnline()
+        {
+            if (dataSource.CurrentUser.IsOnline)
+                return true;
+            ThreadPool.QueueUserWorkItem(new ConnectRetryClosure { Controller = this }.ConnectWithRetry);
+            return false;
+        }
+
+        private static bool IsFacebookProfileUrl(string url)
+        {
+            return url.StartsWith(ResourceStrings.Lookup(7139) + "friend:");
+        }
+
+        private static string Strina(string s)
+        {
+            return s.Trim().Replace("\r", "").Replace("\n", " ");
+        }
+
+        private void InitializeTracks()
+        {
+            dataSource.UpdateCollectionControllers();
+        }
+
+        private void ShowTracks(string title, IEnumerable<Track> tracks)
+        {
+            TrackCollection tc = new TrackCollection(TrackCollectionType.SearchResults, title, title, false);
+            tc.Add(tracks);
+            InvokeOnUiThread(() => dataSource.SelectedPage = new TrackCollectionDataItem("Results", title, ResourceStrings.Lookup(3932), null, tc, false).Page);
+        }
+
+        private void ShowTracks(string title, string method, DialogOwner args)
+        {
+            BackgroundThread.Run(0, () => ShowTracks(title, RequestClient.GetInstance(false).Send(method, args, null).Split('\n').Where(l => l.Contains('|')).Select(Track.Parse)));
+        }
+
+        #endregion
+
+        #region Start-up
+
+        private void OpenHyperlink(object sender, RequestNavigateEventArgs e)
+        {
+            SendMusicMessage(e.Uri.OriginalString, true);
+            e.Handled = true;
+        }
+
+        private void OnMainWindowActivated(object sender, EventArgs e)
+        {
+            isActive = true;
+            CommandManager.InvalidateRequerySuggested();
+        }
+
+        private void OnMainWindowDeactivated(object sender, EventArgs e)
+        {
+            isActive = false;
+        }
+
+        private void OnUserChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "Skin")
+                InvokeOnUiThread(new ApplySkinState { Skin = Setting.Instance().Get("Skin") }.ApplySkin);
+            else if (e.PropertyName == nameof(SoundOutputDriver))
+                mPlayer = AudioPlayer.Create(AudioDevice.GetDefault());
+        }
+
+        private void OnHomePageCurrentChanged(object sender, EventArgs e)
+        {
+            if (mHomePageCollectionView.CurrentItem is HomePageItem item && item.Uri != null)
+                SendMusicMessage(item.Uri, true);
+        }
+
+        private void FilloutHomePageFromCache()
+        {
+            dataSource.HomePage.FillFromCache();
+        }
+
+        private void PluginsUpdaterDownloader()
+        {
+            dataSource.Log("Plug-ins downloaded: " + Maintenance.DownloadPlugins());
+        }
+
+        private void PluginsUpdaterInstaller()
+        {
+            dataSource.Log("Plug-ins installed: " + Maintenance.InstallPlugins());
+        }
+
+        private void GetGeneralServicesInfo()
+        {
+            serviceInformation = RequestClient.GetInstance(false).Send("services", new DialogOwner(), null);
+        }
+
+        private void LoadAdvertisement(string url, object state, bool show)
+        {
+            BackgroundThread.Run(0, () =>
+            {
+                string[] ad = RequestClient.GetInstance(false).Send(url, new DialogOwner(), null).Split('|');
+                HomePageDataContext.AdvertisementText.Value = show ? ad[0] : "";
+                HomePageDataContext.AdvertisementUrl.Value = ad.Length > 1 ? ad[1] : "";
+            });
+        }
+
+        private void UpdateSpecialProgramsCategories()
+        {
+            foreach (string category in RequestClient.GetInstance(false).Send("categories", new DialogOwner(), null).Split('\n').Where(c => c != ""))
+                if (!dataSource.HomePageItems.Any(i => i.Title == category))
+                    InvokeOnUiThread(() => dataSource.HomePageItems.Add(new HomePageItem { Group = "Programs", Title = category, Uri = ResourceStrings.Lookup(7139) + ResourceStrings.Lookup(5513) + ":" + category }));
+        }
+
+        private void CleanupNavigationCacheDirectory()
+        {
+            dataSource.Log("Navigation cache files deleted: " + Maintenance.CleanNavigationCache(TimeSpan.FromDays(30)));
+        }
+
+        private void CheckForUpdates()
+        {
+            Version newer = Maintenance.NewerVersion();
+            ShowStatusMessage(newer == null ? "VelneTra is up to date." : "VelneTra " + newer + " is available.", null, true);
+        }
+
+        private void SendMusicMessage(string message, bool now)
+        {
+            if (now || mMainWindow.IsLoaded)
+                new PlaylistCommandRunner { Owner = this, Label = message }.Execute();
+            else
+                mMainWindow.Loaded += (s, e) => SendMusicMessage(message, true);
+        }
+
+        private void StartSession()
+        {
+            RefreshCollection(dataSource.Favourites.TrackCollection);
+            BackgroundThread.Run(0, MessageCenter.Instance.Load);
+            BackgroundThread.Run(0, () => dataSource.CurrentUser.GetFriends(false));
+            if (dataSource.CurrentUser.Session == null)
+                CheckOnline();
+        }
+
+        private void LoadCollections(TrackCollectionDataItem item)
+        {
+            Mouse.OverrideCursor = Cursors.Wait;
+            ThreadPool.QueueUserWorkItem(new CollectionLoader { Owner = this, CollectionItem = item }.LoadCollections);
+        }
+
+        #endregion
+
+        #region Status line and messages
+
+        private void ShowStatusMessage(string text, object state, bool show)
+        {
+            InvokeOnUiThread(() =>
+            {
+                if (show && !dataSource.StatusMessages.Contains(text))
+                    dataSource.StatusMessages.Add(text);
+            });
+        }
+
+        private void HideStatusMessage(string text)
+        {
+            InvokeOnUiThread(() => dataSource.StatusMessages.Remove(text));
+        }
+
+        public void DeleteAllMessagesAsync()
+        {
+            MessageCenter.Instance.DeleteAll();
+        }
+
+        public void ReadMessage(List<Message> messages, bool read)
+        {
+            ThreadPool.QueueUserWorkItem(o => MessageCenter.Instance.Mark(messages, read));
+        }
+
+        private static IEnumerable<Message> Messages(CommandData d)
+        {
+            return d.Param is Message m ? new[] { m } : (d.Param as IList)?.OfType<Message>() ?? Enumerable.Empty<Message>();
+        }
+
+        #endregion
+
+        #region Collections
+
+        private void OnMarkedCollectionsLoaded()
+        {
+            InvokeOnUiThread(() =>
+            {
+                TrackCollectionDataItem marked = dataSource.LeftPanelItems.OfType<TrackCollectionDataItem>().FirstOrDefault(i => i.IsDefault && i != dataSource.Favourites);
+                if (marked != null && dataSource.SelectedPage == null)
+                    SelectCollection(marked);
+            });
+        }
+
+        private void SelectItemData(object data)
+        {
+            if (dataSource.SelectedPage == data)
+                dataSource.SelectedPage = dataSource.LeftPanelItems.FirstOrDefault()?.Page;
+        }
+
+        private void RefreshCollection(TrackCollection collection)
+        {
+            LoadCollections(dataSource.LeftPanelItems.OfType<TrackCollectionDataItem>().FirstOrDefault(i => i.TrackCollection == collection) ?? dataSource.Favourites);
+        }
+
+        private void CommandTogglePanelButton()
+        {
+            mMainWindow.LeftPanelToggle.IsChecked = !mMainWindow.LeftPanelToggle.IsChecked;
+        }
+
+        private TrackCollectionDataItem NewPlaylist(string caption)
+        {
+            string name = Interaction.InputBox(caption, "VelneTra", "Playlist");
+            if (string.IsNullOrWhiteSpace(name))
+                return null;
+            string folder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyMusic), "VelneTra", name);
+            TrackCollectionDataItem item = new TrackCollectionDataItem(ResourceStrings.Lookup(3162), name, ResourceStrings.Lookup(3932), ResourceStrings.Lookup(4002),
+                new TrackCollection(TrackCollectionType.FolderList, folder, name, true), false);
+            dataSource.LeftPanelItems.AddItem(item, true);
+            dataSource.SelectedPage = item.Page;
+            return item;
+        }
+
+        private void SelectCollection(TrackCollectionDataItem item)
+        {
+            dataSource.ActiveTrackCollection = item.TrackCollection;
+            dataSource.SelectedPage = item.Page;
+            dataSource.UpdateCollectionControllers();
+        }
+
+        public void SelectLeftPanelItem(LeftPanelDataItem item)
+        {
+            if (item is TrackCollectionDataItem collection)
+                SelectCollection(collection);
+            else if (item != null)
+                dataSource.SelectedPage = item.Page;
+        }
+
+        #endregion
+    }
+}

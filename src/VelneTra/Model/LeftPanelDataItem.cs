@@ -1,0 +1,130 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows.Controls;
+using Sentinels;
+
+namespace VelneTra.Model
+{
+    public class LeftPanelDataItem : BindableObject
+    {
+        static LeftPanelDataItem current;
+        bool m_selected;
+        UserControl m_page;
+        string m_name;
+
+        public LeftPanelDataItem(string category, string name, string icon, string group)
+        {
+            Category = category;
+            Name = name;
+            Icon = icon;
+            Group = group;
+        }
+
+        public string Category { get; set; }
+        public string Icon { get; set; }
+        public string Group { get; set; }
+        public string Path { get; set; }
+
+        public string Name
+        {
+            get { return m_name; }
+            set
+            {
+                m_name = value;
+                NotifyChange(nameof(Name));
+            }
+        }
+
+        public UserControl Page
+        {
+            get { return m_page ?? (m_page = CreatePage()); }
+            set { m_page = value; }
+        }
+
+        public bool IsSelected
+        {
+            get { return m_selected; }
+            set
+            {
+                m_selected = value;
+                if (value) current = this;
+                NotifyChange(nameof(IsSelected));
+            }
+        }
+
+        public static LeftPanelDataItem GetCurrent()
+        {
+            return current;
+        }
+
+        protected virtual UserControl CreatePage()
+        {
+            return new UserControl { DataContext = this, Tag = Path, Content = new TextBlock { Text = Name } };
+        }
+
+        public void ClearSelectedTrackCollection()
+        {
+            foreach (Track t in (this as TrackCollectionDataItem)?.TrackCollection ?? Enumerable.Empty<Track>())
+                t.IsSelected = false;
+        }
+
+        public void PostCurrentCommand(object payload, object extra)
+        {
+            if (payload is DragPayload<Track> tracks && this is TrackCollectionDataItem item)
+                item.TrackCollection.Add(tracks.Items);
+        }
+    }
+
+    public sealed class TrackCollectionDataItem : LeftPanelDataItem
+    {
+        public TrackCollectionDataItem(string category, string name, string icon, string group, TrackCollection collection, bool isDefault)
+            : base(category, name, icon, group)
+        {
+            TrackCollection = collection;
+            IsDefault = isDefault;
+            Path = collection.Location.Path;
+        }
+
+        public TrackCollection TrackCollection { get; set; }
+        public bool IsDefault { get; set; }
+        public object Id => TrackCollection.Url;
+
+        public string StoredLine => string.Join("|", new[] { TrackCollection.GetTrackCollectionIdentity(), Name,
+            TrackCollection.Type == TrackCollectionType.GenreList ? ResourceStrings.Lookup(18807) : null,
+            TrackCollection.HideControls ? null : ResourceStrings.Lookup(14590), TrackCollection.HideDisplay ? null : ResourceStrings.Lookup(63268),
+            IsDefault ? ResourceStrings.Lookup(63261) : null }.Where(f => f != null));
+
+        protected override UserControl CreatePage()
+        {
+            ListView list = new ListView { ItemsSource = TrackCollection.Tracks, DisplayMemberPath = nameof(Track.Title), SelectionMode = SelectionMode.Extended };
+            list.SelectionChanged += (s, e) =>
+            {
+                foreach (Track t in e.AddedItems) t.IsSelected = true;
+                foreach (Track t in e.RemovedItems) t.IsSelected = false;
+            };
+            return new UserControl { DataContext = this, Tag = Path, Content = list };
+        }
+    }
+
+    /// <summary>
+    /// The left panel's items; the collections among them can be kept in the stored collection list.
+    /// </summary>
+    public sealed class LeftPanelItemCollection : ObservableCollection<LeftPanelDataItem>
+    {
+        public void AddItem(LeftPanelDataItem item, bool store)
+        {
+            if (!Contains(item))
+                Add(item);
+            TrackCollectionDataItem collection = item as TrackCollectionDataItem;
+            if (!store || collection == null)
+                return;
+            string key = ResourceStrings.Lookup(18670);
+            string id = collection.TrackCollection.GetTrackCollectionIdentity();
+            List<string> lines = ((Setting.Instance().Get(key) as string) ?? "").Split('\n').Where(l => l != "" && l.Split('|')[0] != id).ToList();
+            lines.Add(collection.StoredLine);
+            Setting.Instance().Set(key, string.Join("\n", lines));
+            Setting.Instance().Save();
+        }
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Security.Cryptography;
+using System.Text;
+using VelneTra.Model;
+
+namespace VelneTra
+{
+    /// <summary>
+    /// Request fields sent to the VelneTra service.
+    /// </summary>
+    public sealed class DialogOwner : Dictionary<string, string>
+    {
+    }
+
+    /// <summary>
+    /// The client of the VelneTra web service: signs in with the saved credentials and posts requests with the session.
+    /// </summary>
+    public sealed class RequestClient
+    {
+        static RequestClient instance;
+
+        public static int LastStatus { get; private set; }
+
+        public static RequestClient GetInstance(bool force)
+        {
+            lock (typeof(RequestClient))
+            {
+                if (instance == null || force)
+                {
+                    UserSession user = UserSession.Current;
+                    user.Session = null;
+                    string[] f = Post("login", new DialogOwner { { "user", user.Login ?? "" }, { "password", user.Credentials as string ?? "" } }).Split('|');
+                    user.Session = f[0];
+                    user.Id = f[1];
+                    user.Login = f[2];
+                    user.AccountLevel = (UserAccountLevel)Enum.Parse(typeof(UserAccountLevel), f[3]);
+                    user.Name = f[4];
+                    user.IsOnline = true;
+                    instance = new RequestClient();
+                }
+                return instance;
+            }
+        }
+
+        public string Send(string method, DialogOwner args, object state)
+        {
+            DialogOwner fields = new DialogOwner { { "session", UserSession.Current.Session ?? "" } };
+            foreach (KeyValuePair<string, string> arg in args)
+                fields[arg.Key] = arg.Value;
+            return Post(method, fields);
+        }
+
+        static string Post(string method, DialogOwner fields)
+        {
+            try
+            {
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(ServerSettings.BaseUrl + method);
+                request.Method = "POST";
+                request.ContentType = "application/x-www-form-urlencoded";
+                byte[] body = Encoding.UTF8.GetBytes(string.Join("&", fields.Select(p => Uri.EscapeDataString(p.Key) + "=" + Uri.EscapeDataString(p.Value ?? ""))));
+                using (Stream s = request.GetRequestStream()) s.Write(body, 0, body.Length);
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                {
+                    LastStatus = (int)response.StatusCode;
+                    return reader.ReadToEnd();
+                }
+            }
+            catch (WebException e)
+            {
+                LastStatus = e.Response is HttpWebResponse r ? (int)r.StatusCode : -1;
+                if (LastStatus == 464 && UserSession.Current != null)
+                    UserSession.Current.Session = null;
+                throw;
+            }
+        }
+    }
+
+    public static class ServerSettings
+    {
+        public static string BaseUrl => ConfigurationManager.AppSettings["BaseUrl"];
+    }
+
+    public sealed class URLs
+    {
+        public static URLs Default { get; } = new URLs();
+
+        public string FacebookFriendSearchURL { get; set; } = ConfigurationManager.AppSettings["FacebookFriendSearchURL"];
+        public string FacebookFeedSaveStatusURL { get; set; } = ConfigurationManager.AppSettings["FacebookFeedSaveStatusURL"];
+    }
+
+    public static class ClientInfo
+    {
+        public static string GetClientId()
+        {
+            using (SHA256 sha = SHA256.Create())
+                return string.Concat(sha.ComputeHash(Encoding.UTF8.GetBytes(Environment.MachineName + "|" + Environment.UserName)).Take(8).Select(b => b.ToString("x2")));
+        }
+    }
+}
