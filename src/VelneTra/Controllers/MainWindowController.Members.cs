@@ -319,6 +319,8 @@ namespace VelneTra.Controllers
 
         public void SelectLeftPanelItem(LeftPanelDataItem item)
         {
+            if (fLeftPanelUpdating)
+                return;
             if (item is TrackCollectionDataItem collection)
                 SelectCollection(collection);
             else if (item != null)
