@@ -24,6 +24,7 @@ namespace VelneTra.Tests
             typeof(Setting).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             StartService(Path.Combine(AppContext.BaseDirectory, "data"));
             UserSession.Current = new UserSession { Login = "demo", Credentials = "demo" };
+            RequestClient.GetInstance(true);
         }
 
         protected void StartService(string data)

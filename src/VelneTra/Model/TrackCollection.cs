@@ -111,7 +111,7 @@ namespace VelneTra.Model
 
         public void Add(IEnumerable<Track> tracks)
         {
-            List<Track> added = tracks.Where(t => !this.Any(o => o.GetTrackIdentity() == t.GetTrackIdentity())).ToList();
+            List<Track> added = tracks.Where(t => !this.Any(o => o.GetTrackIdentity() == t.GetTrackIdentity())).GroupBy(t => t.GetTrackIdentity()).Select(g => g.First()).ToList();
             if (Device.IsLocal)
             {
                 Directory.CreateDirectory(Name);

@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Sentinels;
+using VelneTra.Model;
+using Xunit;
+
+namespace VelneTra.Tests
+{
+    public class CollectionTests : ServiceTest
+    {
+        static void WaitLoaded(TrackCollection collection)
+        {
+            for (int i = 0; i < 100 && !collection.LoadTried; i++)
+                Thread.Sleep(50);
+        }
+
+        [Fact]
+        public void StoredLineCarriesTypeAndFlags()
+        {
+            TrackCollection genre = new TrackCollection(TrackCollectionType.GenreList, "rock", "", false) { HideDisplay = true };
+            Assert.Equal("rock|Rock|genre|controls|default", new TrackCollectionDataItem("genre", "Rock", null, null, genre, true).StoredLine);
+            TrackCollection folder = new TrackCollection(TrackCollectionType.FolderList, Folder, "", false) { HideControls = true };
+            Assert.Equal(Folder + "|Mine|display", new TrackCollectionDataItem("genre", "Mine", null, null, folder, false).StoredLine);
+            Assert.True(folder.Device.IsLocal);
+            Assert.Equal("velnetra:genre:rock", genre.Location.Path);
+        }
+
+        [Fact]
+        public void FolderListListsOnlyAudioFiles()
+        {
+            foreach (string name in new[] { "b.mp3", "a.WAV", "cover.jpg", "notes.txt" })
+                File.WriteAllText(Path.Combine(Folder, name), "");
+            TrackCollection collection = new TrackCollection(TrackCollectionType.FolderList, Folder, "", true);
+            Assert.True(collection.LoadTried);
+            Assert.Equal(new[] { "a", "b" }, collection.Select(t => t.Title));
+        }
+
+        [Fact]
+        public void GenreListLoadsTracksFromService()
+        {
+            TrackCollection collection = new TrackCollection(TrackCollectionType.GenreList, "rock", "", true);
+            WaitLoaded(collection);
+            Assert.Equal(new[] { "1", "2", "3", "4" }, collection.Select(t => t.Id));
+            Assert.False(collection.NeedsRefresh());
+            TrackCollection album = new TrackCollection(TrackCollectionType.AlbumList, "Asphalt", "", true);
+            WaitLoaded(album);
+            Assert.Equal(new[] { "3", "4" }, album.Select(t => t.Id));
+        }
+
+        [Fact]
+        public void RenamedAndNewPlaylistSurviveReload()
+        {
+            LeftPanelItemCollection panel = new LeftPanelItemCollection();
+            TrackCollectionDataItem first = new TrackCollectionDataItem("genre", "First", null, null, new TrackCollection(TrackCollectionType.FolderList, Path.Combine(Folder, "1"), "", false), false);
+            panel.AddItem(first, true);
+            panel.AddItem(new TrackCollectionDataItem("genre", "Second", null, null, new TrackCollection(TrackCollectionType.FolderList, Path.Combine(Folder, "2"), "", false), false), true);
+            first.Name = "Renamed";
+            panel.AddItem(first, true);
+            Assert.Equal(2, panel.Count);
+            typeof(Setting).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            string[] lines = (Setting.Instance().Get(ResourceStrings.Lookup(18670)) as string).Split('\n');
+            Assert.Equal(new[] { "Second", "Renamed" }, lines.Select(l => l.Split('|')[1]));
+        }
+
+        [Fact]
+        public void PostedTracksJoinCollectionOnce()
+        {
+            string music = Directory.CreateDirectory(Path.Combine(Folder, "music")).FullName;
+            File.WriteAllText(Path.Combine(music, "song.mp3"), "x");
+            Track song = new Track { Id = "s", Uri = new Uri(Path.Combine(music, "song.mp3")) };
+            TrackCollectionDataItem playlist = new TrackCollectionDataItem("genre", "List", null, null, new TrackCollection(TrackCollectionType.FolderList, Path.Combine(Folder, "list"), "", true), false);
+            playlist.PostCurrentCommand(new DragPayload<Track>(null, new System.Collections.Generic.List<Track> { song, song }), null);
+            playlist.PostCurrentCommand(new DragPayload<Track>(null, new System.Collections.Generic.List<Track> { song }), null);
+            Assert.Single(playlist.TrackCollection);
+            Assert.True(File.Exists(Path.Combine(Folder, "list", "song.mp3")));
+        }
+    }
+}
