@@ -41,6 +41,7 @@ namespace VelneTra
             foreach (IEnumerable list in new IEnumerable[] { data.StatusMessages, data.HomePageItems, data.MainTracks, data.CurrentUser.Friends, Setting.Instance().FacebookRejectList, MessageCenter.Instance.Messages })
                 BindingOperations.EnableCollectionSynchronization(list, list);
             RuntimeHelpers.RunClassConstructor(typeof(HyperlinkDrag).TypeHandle);
+            SkinManager.Initialize();
             MainWindow window = new MainWindow();
             new MainWindowController(window);
             window.DataContext = data;

@@ -18,8 +18,7 @@ namespace VelneTra.Controllers
 
         private Track TrackToPlay()
         {
-            dataSource.UpdateCollectionControllers();
-            return SelectedTracks().FirstOrDefault() ?? dataSource.Player.ActiveTrack ?? dataSource.MainTracks.FirstOrDefault();
+            return SelectedTracks().FirstOrDefault() ?? dataSource.Player.ActiveTrack ?? dataSource.MainTracks.FirstOrDefault() ?? dataSource.ActiveTrackCollection?.FirstOrDefault();
         }
 
         private bool CanTogglePlayPause(CommandData d) => mPlayer.IsPlaying || mPlayer.IsPaused || TrackToPlay() != null;
@@ -31,7 +30,13 @@ namespace VelneTra.Controllers
         }
 
         private bool CanPlay(CommandData d) => TrackToPlay() != null;
-        private void OnPlay(CommandData d) => mPlayer.Play(TrackToPlay());
+        private void OnPlay(CommandData d)
+        {
+            Track track = TrackToPlay();
+            if (!dataSource.MainTracks.Contains(track))
+                dataSource.UpdateCollectionControllers();
+            mPlayer.Play(track);
+        }
         private bool CanPause(CommandData d) => mPlayer.IsPlaying;
         private void OnPause(CommandData d) => mPlayer.Pause();
         private bool CanStop(CommandData d) => mPlayer.IsPlaying || mPlayer.IsPaused;

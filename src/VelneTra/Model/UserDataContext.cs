@@ -83,9 +83,12 @@ namespace VelneTra.Model
         {
             if (ActiveTrackCollection == null)
                 return;
-            MainTracks.Clear();
-            foreach (Track t in ActiveTrackCollection)
-                MainTracks.Add(t);
+            lock (MainTracks)
+            {
+                MainTracks.Clear();
+                foreach (Track t in ActiveTrackCollection)
+                    MainTracks.Add(t);
+            }
         }
 
         public void Reload()
