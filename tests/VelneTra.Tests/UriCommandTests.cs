@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using Sentinels;
 using VelneTra.Commands;
+using VelneTra.Common;
 using VelneTra.Controllers;
 using Xunit;
 
@@ -35,6 +36,19 @@ namespace VelneTra.Tests
             Assert.Equal(ResourceStrings.Lookup(64099), label.Split(':')[1]);
             Assert.Equal("example.org/page", label.Replace(ResourceStrings.Lookup(64213), ""));
             Assert.StartsWith(ResourceStrings.Lookup(35573), "http://example.org");
+        }
+
+        [Fact]
+        public void EveryTextTheProgramShowsExistsAndTemplatesExpand()
+        {
+            foreach (string key in new[] { ResourceStrings.Lookup(3251), ResourceStrings.Lookup(3365), ResourceStrings.Lookup(28573), ResourceStrings.Lookup(28781),
+                ResourceStrings.Lookup(29020), ResourceStrings.Lookup(29354), ResourceStrings.Lookup(64112), ResourceStrings.Lookup(64123), ResourceStrings.Lookup(64132),
+                Globals.COLLECTION_MISSING_MESSAGE, Globals.COLLECTION_MISSING_CAPTION, Globals.COLLECTION_ADD_QUESTION, Globals.COLLECTION_ADD_CAPTION,
+                Globals.REMOVE_MESSAGE, "RefreshFriendlist", "Favourites", @"\UI\", @"\SnimakFromLog\AllPrices\" })
+                Assert.NotEqual("", GlobalRes.GetString(key, null));
+            GlobalRes res = GlobalRes.GetInstance(false);
+            Assert.Equal("rock", res.Expand(Globals.COLLECTION_LOCATION_TEMPLATE, new DialogOwner { { Globals.FRIENDLY_PATH_KEY, "rock" }, { Globals.COLLECTION_NAME_KEY, "Rock" } }, null));
+            Assert.Equal("", res.Expand(Globals.COLLECTION_LOCATION_TEMPLATE, new DialogOwner(), null));
         }
 
         [Fact]

@@ -107,7 +107,7 @@ namespace VelneTra.Controllers
         private bool CanOpenHyperlink(CommandData d) => RetrieveStringCommand(d) != null;
         private void OnOpenHyperlink(CommandData d) => SendMusicMessage(RetrieveStringCommand(d), true);
         private bool CanSendURI(CommandData d) => !string.IsNullOrEmpty(RetrieveStringCommand(d));
-        private void OnSendURI(CommandData d) => SendMusicMessage(RetrieveStringCommand(d), true);
+        private void OnSendURI(CommandData d) => SendMusicMessage(RetrieveStringCommand(d) + ResourceStrings.Lookup(64020), true);
         private bool CanGetURI(CommandData d) => SelectedUri() != null;
         private void OnGetURI(CommandData d) => Clipboard.SetText(SelectedUri());
         private bool CanGetHttpLink(CommandData d) => SelectedUri() != null;
