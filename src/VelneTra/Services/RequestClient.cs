@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
@@ -59,17 +58,9 @@ namespace VelneTra
         {
             try
             {
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(ServerSettings.BaseUrl + method);
-                request.Method = "POST";
-                request.ContentType = "application/x-www-form-urlencoded";
-                byte[] body = Encoding.UTF8.GetBytes(string.Join("&", fields.Select(p => Uri.EscapeDataString(p.Key) + "=" + Uri.EscapeDataString(p.Value ?? ""))));
-                using (Stream s = request.GetRequestStream()) s.Write(body, 0, body.Length);
-                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
-                using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
-                {
-                    LastStatus = (int)response.StatusCode;
-                    return reader.ReadToEnd();
-                }
+                string body = Web.HttpClientHelper.Client(ServerSettings.BaseUrl + method, fields.ToDictionary(p => p.Key, p => (object)p.Value), false, true);
+                LastStatus = 200;
+                return body;
             }
             catch (WebException e)
             {
