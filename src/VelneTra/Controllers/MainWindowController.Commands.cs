@@ -14,6 +14,8 @@ namespace VelneTra.Controllers
 {
     public sealed partial class MainWindowController
     {
+        private bool Online => dataSource.CurrentUser?.IsOnline == true;
+
         #region Playback
 
         private Track TrackToPlay()
@@ -62,7 +64,7 @@ namespace VelneTra.Controllers
 
         private bool CanNewPlaylist(CommandData d) => true;
         private void OnNewPlaylist(CommandData d) => NewPlaylist("Name of the new playlist");
-        private bool CanNewSharedPlaylist(CommandData d) => dataSource.CurrentUser.IsOnline;
+        private bool CanNewSharedPlaylist(CommandData d) => Online;
         private void OnNewSharedPlaylist(CommandData d)
         {
             TrackCollectionDataItem item = NewPlaylist("Name of the new shared playlist");
@@ -90,14 +92,14 @@ namespace VelneTra.Controllers
             ThreadPool.QueueUserWorkItem(new LoadTracksClosure { MenuSender = d.Source as MenuItem, ListSource = dataSource.SelectedPage?.Content, Controller = this, Command = d }.LoadTracks);
         }
 
-        private bool CanMoreLikeThis(CommandData d) => dataSource.CurrentUser.IsOnline && SelectedTracks().Count == 1;
+        private bool CanMoreLikeThis(CommandData d) => Online && SelectedTracks().Count == 1;
         private void OnMoreLikeThis(CommandData d)
         {
             Track track = SelectedTracks()[0];
             ShowTracks("Like " + track.Title, "similar", new DialogOwner { { "track", track.Id } });
         }
 
-        private bool CanRandomAlbum(CommandData d) => dataSource.CurrentUser.IsOnline;
+        private bool CanRandomAlbum(CommandData d) => Online;
         private void OnRandomAlbum(CommandData d) => ShowTracks("Random album", "album/random", new DialogOwner());
 
         #endregion
@@ -119,8 +121,8 @@ namespace VelneTra.Controllers
 
         #region Friends and messages
 
-        private bool CanFacebook(CommandData d) => dataSource.CurrentUser.IsOnline && (RetrieveStringCommand(d) != null || d.Param is TrackCollection);
-        private bool CanSendMessage(CommandData d) => dataSource.CurrentUser.IsOnline && d.Param != null;
+        private bool CanFacebook(CommandData d) => Online && (RetrieveStringCommand(d) != null || d.Param is TrackCollection);
+        private bool CanSendMessage(CommandData d) => Online && d.Param != null;
         private bool CanMarkAsRead(CommandData d) => Messages(d).Any(m => !m.Read);
         private void OnMarkAsRead(CommandData d) => ReadMessage(Messages(d).ToList(), true);
         private bool CanMarkAsUnread(CommandData d) => Messages(d).Any(m => m.Read);

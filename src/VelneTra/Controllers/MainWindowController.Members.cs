@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -15,7 +13,6 @@ using System.Windows.Interop;
 using System.Windows.Navigation;
 using Microsoft.VisualBasic;
 using VelneTra.Common;
-using VelneTra.DefaultSkin.Views;
 using VelneTra.Model;
 using Sentinels;
 
@@ -95,7 +92,7 @@ namespace VelneTra.Controllers
 
         private bool CheckOnline()
         {
-            if (dataSource.CurrentUser.IsOnline)
+            if (Online)
                 return true;
             ThreadPool.QueueUserWorkItem(new ConnectRetryClosure { Controller = this }.ConnectWithRetry);
             return false;
@@ -154,7 +151,10 @@ namespace VelneTra.Controllers
             if (e.PropertyName == "Skin")
                 InvokeOnUiThread(new ApplySkinState { Skin = Setting.Instance().Get("Skin") }.ApplySkin);
             else if (e.PropertyName == nameof(SoundOutputDriver))
+            {
+                mPlayer.Stop();
                 mPlayer = AudioPlayer.Create(AudioDevice.GetDefault());
+            }
         }
 
         private void OnHomePageCurrentChanged(object sender, EventArgs e)

@@ -18,7 +18,8 @@ namespace VelneTra.Model
         UserDataContext()
         {
             Setting settings = Setting.Instance();
-            UserSession.Current = new UserSession { Login = settings.Get("User") as string, Credentials = settings.Get("Password"), Session = settings.Get("Session") as string };
+            UserSession.Current = new UserSession { Login = settings.Get("User") as string, Credentials = settings.Get("Password"), Session = settings.Get("Session") as string,
+                AccountLevel = (UserAccountLevel)Enum.Parse(typeof(UserAccountLevel), settings.Get(nameof(UserAccountLevel)) as string ?? nameof(UserAccountLevel.Free)) };
             HomePageItems.Add(new HomePageItem { Group = "Advertisement" });
             HomePage = new HomePage(HomePageItems);
             Reload();

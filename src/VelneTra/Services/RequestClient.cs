@@ -40,6 +40,7 @@ namespace VelneTra
                     user.AccountLevel = (UserAccountLevel)Enum.Parse(typeof(UserAccountLevel), f[3]);
                     user.Name = f[4];
                     user.IsOnline = true;
+                    Setting.Instance().Set(nameof(UserAccountLevel), user.AccountLevel);
                     instance = new RequestClient();
                 }
                 return instance;
