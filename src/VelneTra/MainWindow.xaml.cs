@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using VelneTra.Controllers;
 using VelneTra.Model;
 
@@ -15,6 +17,12 @@ namespace VelneTra
         private void OnLeftPanelSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             MainWindowController.Instance.SelectLeftPanelItem(LeftPanelMenu.SelectedItem as LeftPanelDataItem);
+        }
+
+        private void OnLeftPanelMouseMove(object sender, MouseEventArgs e)
+        {
+            if (e.LeftButton == MouseButtonState.Pressed && LeftPanelMenu.SelectedItem is LeftPanelDataItem item)
+                DragDrop.DoDragDrop(LeftPanelMenu, new DataObject("MusicItemLeft", new DragPayload<LeftPanelDataItem>(LeftPanelMenu, new List<LeftPanelDataItem> { item })), DragDropEffects.Copy);
         }
     }
 }

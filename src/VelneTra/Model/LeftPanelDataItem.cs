@@ -1,7 +1,10 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Input;
 using Sentinels;
 
 namespace VelneTra.Model
@@ -97,11 +100,17 @@ namespace VelneTra.Model
 
         protected override UserControl CreatePage()
         {
+            BindingOperations.EnableCollectionSynchronization(TrackCollection.Tracks, TrackCollection.Tracks);
             ListView list = new ListView { ItemsSource = TrackCollection.Tracks, DisplayMemberPath = nameof(Track.Title), SelectionMode = SelectionMode.Extended };
             list.SelectionChanged += (s, e) =>
             {
                 foreach (Track t in e.AddedItems) t.IsSelected = true;
                 foreach (Track t in e.RemovedItems) t.IsSelected = false;
+            };
+            list.MouseMove += (s, e) =>
+            {
+                if (e.LeftButton == MouseButtonState.Pressed && list.SelectedItems.Count > 0)
+                    DragDrop.DoDragDrop(list, new DataObject(DataFormats.Serializable, new DragPayload<Track>(list, list.SelectedItems.Cast<Track>().ToList())), DragDropEffects.Copy);
             };
             return new UserControl { DataContext = this, Tag = Path, Content = list };
         }
