@@ -3,6 +3,5 @@ namespace System.Windows.Controls.DataVisualization.Charting
 {
     public class Chart : ItemsControl
     {
-        public object Title { get; set; }
     }
 }
