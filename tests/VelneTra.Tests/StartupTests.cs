@@ -25,6 +25,15 @@ namespace VelneTra.Tests
         }
 
         [Fact]
+        public void RefusedSessionIsDropped()
+        {
+            StartService(System.IO.Path.Combine(AppContext.BaseDirectory, "data"));
+            Assert.Throws<WebException>(() => RequestClient.GetInstance(false).Send("messages", new DialogOwner(), null));
+            Assert.Equal(464, RequestClient.LastStatus);
+            Assert.Null(UserSession.Current.Session);
+        }
+
+        [Fact]
         public void SignInErrorsSetLastStatus()
         {
             UserSession.Current.Credentials = "wrong";
