@@ -247,8 +247,8 @@ namespace VelneTra.Controllers
 
         private void OpenItemById(string id)
         {
-            BackgroundThread.Run(0, () => ShowTracks(id, RequestClient.GetInstance(false).Send("search", new DialogOwner { { "q", id } }, null).Split('\n')
-                .Where(l => l.Contains('|')).Select(Track.Parse).Where(new TrackMatchFilter { MatchValue = id }.Matches)));
+            BackgroundThread.Run(0, () => ShowTracks(id, RequestClient.Records(RequestClient.GetInstance(false).Send("search", new DialogOwner { { "q", id } }, null))
+                .Select(Track.Parse).Where(new TrackMatchFilter { MatchValue = id }.Matches)));
         }
 
         private void ProcessCommand(string label, bool addToPanel)

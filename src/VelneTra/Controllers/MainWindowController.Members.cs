@@ -122,7 +122,7 @@ namespace VelneTra.Controllers
 
         private void ShowTracks(string title, string method, DialogOwner args)
         {
-            BackgroundThread.Run(0, () => ShowTracks(title, RequestClient.GetInstance(false).Send(method, args, null).Split('\n').Where(l => l.Contains('|')).Select(Track.Parse)));
+            BackgroundThread.Run(0, () => ShowTracks(title, RequestClient.Records(RequestClient.GetInstance(false).Send(method, args, null)).Select(Track.Parse)));
         }
 
         #endregion

@@ -28,16 +28,15 @@ namespace VelneTra.Model
             }
         }
 
-        public static FacebookFriend Parse(string line)
+        public static FacebookFriend Parse(string[] f)
         {
-            string[] f = line.Split('|');
             return new FacebookFriend { Id = f[0], UserId = f[0], Name = f[1], uri = f[2], Url = f[2], fbURL = f[3], IsOnline = f[4] == "true", Status = f[4] == "true" ? "online" : "offline", FacebookId = f[5], LastFMUserName = f[2] };
         }
 
         public static FacebookFriend GetFriendFromFriendString(string friendString, bool searchSession)
         {
             FacebookFriend known = searchSession ? UserSession.Current?.Friends.FirstOrDefault(f => f.uri == friendString || f.Id == friendString || f.Name == friendString) : null;
-            return known ?? (friendString.Contains('|') ? Parse(friendString) : null);
+            return known ?? (friendString.Contains('|') ? Parse(friendString.Split('|')) : null);
         }
 
         public static FacebookFriend FromCustomURL(string url, bool isWebAddress)

@@ -38,7 +38,7 @@ namespace VelneTra.Model
             {
                 while (Items.Count > 1)
                     Items.RemoveAt(1);
-                foreach (string[] f in text.Split('\n').Where(l => l.Contains('|')).Select(l => l.Split('|')))
+                foreach (string[] f in RequestClient.Records(text))
                     Items.Add(new HomePageItem { Group = f[0], Title = f[1], Uri = f[2] });
             }
         }

@@ -15,11 +15,8 @@ namespace VelneTra.Model
 
         public void Load()
         {
-            Message[] loaded = RequestClient.GetInstance(false).Send("messages", new DialogOwner(), null).Split('\n').Where(l => l.Contains('|')).Select(l =>
-            {
-                string[] f = l.Split('|');
-                return new Message(f[1], f[2], f[3], f[4], f[5], f[6], f[7], f[8]) { MessageID = f[0], MessageCategoryID = f[9], MessageType = f[10] };
-            }).ToArray();
+            Message[] loaded = RequestClient.Records(RequestClient.GetInstance(false).Send("messages", new DialogOwner(), null))
+                .Select(f => new Message(f[1], f[2], f[3], f[4], f[5], f[6], f[7], f[8]) { MessageID = f[0], MessageCategoryID = f[9], MessageType = f[10] }).ToArray();
             lock (Messages)
             {
                 foreach (Message m in Messages.Where(m => m.MessageID != null).ToList())

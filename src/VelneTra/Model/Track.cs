@@ -27,9 +27,8 @@ namespace VelneTra.Model
             return Id ?? Uri?.ToString();
         }
 
-        public static Track Parse(string line)
+        public static Track Parse(string[] f)
         {
-            string[] f = line.Split('|');
             return new Track { Id = f[0], Title = f[1], Artist = f[2], Album = f[3], Uri = new Uri(f[4]) };
         }
     }

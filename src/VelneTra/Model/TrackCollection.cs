@@ -106,7 +106,7 @@ namespace VelneTra.Model
             else
                 args["id"] = Name;
             string text = RequestClient.GetInstance(false).Send(Type == TrackCollectionType.AlbumList ? "search" : "collection", args, null);
-            return text.Split('\n').Where(l => l.Contains('|')).Select(Track.Parse).Where(t => Type != TrackCollectionType.AlbumList || t.Album == Name).ToList();
+            return RequestClient.Records(text).Select(Track.Parse).Where(t => Type != TrackCollectionType.AlbumList || t.Album == Name).ToList();
         }
 
         public void Add(IEnumerable<Track> tracks)

@@ -36,8 +36,7 @@ namespace VelneTra.Model
         {
             if (cached && IsLoaded)
                 return;
-            FacebookFriend[] friends = RequestClient.GetInstance(false).Send("friends", new DialogOwner(), null).Split('\n')
-                .Where(l => l.Contains('|')).Select(FacebookFriend.Parse).ToArray();
+            FacebookFriend[] friends = RequestClient.Records(RequestClient.GetInstance(false).Send("friends", new DialogOwner(), null)).Select(FacebookFriend.Parse).ToArray();
             ObservableCollection<FacebookFriend> shown = Setting.Instance().FacebookRejectList;
             lock (Friends)
             {

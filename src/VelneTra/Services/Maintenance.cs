@@ -24,7 +24,7 @@ namespace VelneTra
         {
             int count = 0;
             RequestClient client = RequestClient.GetInstance(false);
-            foreach (string[] p in client.Send("plugins", new DialogOwner(), null).Split('\n').Where(l => l.Contains('|')).Select(l => l.Split('|')))
+            foreach (string[] p in RequestClient.Records(client.Send("plugins", new DialogOwner(), null)))
             {
                 if (new Version(p[1]) <= InstalledVersion(p[0]))
                     continue;

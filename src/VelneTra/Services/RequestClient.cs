@@ -47,6 +47,11 @@ namespace VelneTra
             }
         }
 
+        public static IEnumerable<string[]> Records(string text)
+        {
+            return text.Split('\n').Where(l => l.Contains('|')).Select(l => l.Split('|'));
+        }
+
         public string Send(string method, DialogOwner args, object state)
         {
             DialogOwner fields = new DialogOwner { { "session", UserSession.Current.Session ?? "" } };
