@@ -59,19 +59,44 @@ public static class Service
         var request = context.Request;
         var fields = HttpUtility.ParseQueryString(new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd());
         fields.Add(HttpUtility.ParseQueryString(request.Url.Query));
-        var (status, body) = (200, "");
+        var (status, body, page) = (200, "", request.HttpMethod == "GET");
         try
         {
-            body = request.Url.Port == licencePort ? $"code=403&msg=client key {fields["client_key"]} refused" : Answer(request.Url.AbsolutePath.TrimStart('/'), fields);
+            var path = request.Url.AbsolutePath.TrimStart('/');
+            body = request.Url.Port == licencePort ? "code=403&msg=client key refused" : page ? Page(path, fields) : Answer(path, fields);
         }
         catch (Fail fail)
         {
             status = fail.Status;
         }
         context.Response.StatusCode = status;
-        context.Response.ContentType = "text/plain; charset=utf-8";
+        context.Response.ContentType = (page ? "text/html" : "text/plain") + "; charset=utf-8";
         context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(body));
         context.Response.Close();
+    }
+
+    // The web pages that the program opens in its browser windows: served without an API session.
+    static string Page(string path, System.Collections.Specialized.NameValueCollection f)
+    {
+        string E(string s) => WebUtility.HtmlEncode(s);
+        var (kind, id) = (path.Split('/')[0], path.Split('/').Last());
+        lock (Gate)
+        {
+            var genre = collections.Find(c => c[2] == "velnetra:genre:" + id);
+            var (title, body) = kind switch
+            {
+                "help" => ("VelneTra help", "<p>Pick a collection on the left to see its tracks. Drag tracks, collections and links onto a friend to send them.</p>"),
+                "item" => (User(id)?[4] ?? tracks.Find(t => t[0] == id)?[1] ?? throw new Fail(404), TrackList(ItemTracks(id))),
+                "genre" => (genre?[1] ?? throw new Fail(404), TrackList(TrackIds(genre))),
+                "messages" when id == "compose" => ("Message to " + E(users.Find(u => u[5] == f["to"] || u[0] == f["to"])?[4] ?? f["to"]),
+                    $"<form method='post' action='/messages/send'><input type='hidden' name='session' value='{E(f["session"])}'><input type='hidden' name='to' value='{E(f["to"])}'>"
+                    + $"<p>Subject <input name='title'></p><p><textarea name='body'>{E(f["text"])}</textarea></p><p><input type='submit' value='Send'></p></form>"),
+                _ => throw new Fail(404),
+            };
+            return $"<html><head><title>{title}</title></head><body><h1>{title}</h1>{body}</body></html>";
+        }
+
+        string TrackList(IEnumerable<string> ids) => "<ul>" + string.Concat(ids.Select(i => tracks.Find(t => t[0] == i)).Select(t => $"<li>{E(t[1])} - {E(t[2])} ({E(t[3])})</li>")) + "</ul>";
     }
 
     static string Answer(string method, System.Collections.Specialized.NameValueCollection f)
@@ -112,7 +137,7 @@ public static class Service
                     }
                     return orders.GetValueOrDefault(me, "");
                 case "profile":
-                    var user = users.Find(u => u[1] == f["user"] || u[5] == f["facebook_id"]) ?? users.Find(u => u[0] == f["status"]);
+                    var user = users.Find(u => u[0] == f["user"] || u[5] == f["facebook_id"]) ?? users.Find(u => u[0] == f["status"]);
                     return user == null ? "" : Friend(user);
                 case "messages":
                     return Lines(mine.Select(m => string.Join('|', m.Skip(1))));
@@ -123,11 +148,13 @@ public static class Service
                     marked.ForEach(m => m[7] = Need("read"));
                     return marked.Count.ToString();
                 case "messages/send":
-                    var to = users.Find(u => u[0] == Need("to") || u[1] == Need("to")) ?? throw new Fail(404);
-                    messages.Add([to[0], (++lastMessage).ToString(), User(me)[1], DateTime.Now.ToString("yyyy-MM-dd"), Need("title"), Need("body"), "", "false", "0", "0", "0", "user"]);
+                    var to = users.Find(u => u[0] == Need("to") || u[1] == Need("to") || u[5] == Need("to")) ?? throw new Fail(404);
+                    messages.Add([to[0], (++lastMessage).ToString(), User(me)[1], DateTime.Now.ToString("yyyy-MM-dd"), Need("title"), Need("body"), f["link"] ?? "", "false", "0", "0", "0", "user"]);
                     return lastMessage.ToString();
                 case "collection":
-                    return Lines(Collection(Need("id"))[4].Split(',', StringSplitOptions.RemoveEmptyEntries).Select(Track));
+                    return Lines(TrackIds(Collection(Need("id"))).Select(Track));
+                case "item":
+                    return Lines(ItemTracks(Need("id")).Select(Track));
                 case "collection/name":
                     return collections.Find(c => c[2] == Need("path"))?[1] ?? "";
                 case "collection/export":
@@ -169,6 +196,12 @@ public static class Service
     static string Friend(string[] u) => $"{u[0]}|{u[4]}|velnetra:user:{u[0]}|http://facebook.com/{u[5]}|{u[6]}|{u[5]}";
 
     static string[] Collection(string id) => collections.Find(c => c[0] == id) ?? throw new Fail(404);
+
+    static IEnumerable<string> TrackIds(string[] collection) => collection[4].Split(',', StringSplitOptions.RemoveEmptyEntries);
+
+    // An item is a track or a user; a user's item is the tracks of the user's collections.
+    static IEnumerable<string> ItemTracks(string id) =>
+        User(id) == null ? tracks.Where(t => t[0] == id).Select(t => t[0]) : collections.Where(c => c[3] == id).SelectMany(TrackIds).Distinct();
 
     static string Track(string id) => string.Join('|', tracks.Find(t => t[0] == id));
 
