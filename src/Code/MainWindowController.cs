@@ -235,10 +235,12 @@ namespace VelneTra.Controllers
                 }
                 if (Attempts == 3)
                 {
+                    Controller.HideStatusMessage(GlobalRes.GetString(ResourceStrings.Lookup(28781), null));
                     DefaultStamp.Invoke(Controller.dataSource, false);
                     Controller.ShowStatusMessage(GlobalRes.GetString(ResourceStrings.Lookup(28573), null), null, true);
                     return;
                 }
+                Controller.HideStatusMessage(GlobalRes.GetString(ResourceStrings.Lookup(28573), null));
                 if (CountGetter.Invoke(Controller.dataSource.LeftPanelItems) == 0)
                 {
                     Controller.dataSource.Reload();

@@ -1,5 +1,6 @@
 using System;
 using NAudio.Wave;
+using NAudio.Wave.SampleProviders;
 
 namespace VelneTra.Model
 {
@@ -38,6 +39,7 @@ namespace VelneTra.Model
         readonly AudioDevice device;
         IWavePlayer output;
         WaveStream reader;
+        VolumeSampleProvider level;
         float volume = 1f;
 
         AudioPlayer(AudioDevice device)
@@ -64,7 +66,7 @@ namespace VelneTra.Model
             {
                 volume = Math.Max(0f, Math.Min(1f, value));
                 IsMuted = false;
-                if (output != null) output.Volume = volume;
+                if (level != null) level.Volume = volume;
             }
         }
 
@@ -73,9 +75,9 @@ namespace VelneTra.Model
             Close();
             Track = track;
             reader = track.Uri.IsFile ? (WaveStream)new AudioFileReader(track.Uri.LocalPath) : new MediaFoundationReader(track.Uri.ToString());
+            level = new VolumeSampleProvider(reader.ToSampleProvider()) { Volume = IsMuted ? 0f : volume };
             output = device.Open();
-            output.Init(reader);
-            output.Volume = IsMuted ? 0f : volume;
+            output.Init(new SampleToWaveProvider16(level));
             output.PlaybackStopped += OnPlaybackStopped;
             output.Play();
             Player.Current.ActiveTrack = track;
@@ -106,7 +108,7 @@ namespace VelneTra.Model
         public void ToggleMute()
         {
             IsMuted = !IsMuted;
-            if (output != null) output.Volume = IsMuted ? 0f : volume;
+            if (level != null) level.Volume = IsMuted ? 0f : volume;
         }
 
         void OnPlaybackStopped(object sender, StoppedEventArgs e)
@@ -118,7 +120,7 @@ namespace VelneTra.Model
             }
         }
 
-        void Close()
+        public void Close()
         {
             if (output != null)
             {

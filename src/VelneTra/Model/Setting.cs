@@ -56,6 +56,8 @@ namespace VelneTra.Model
         {
             lock (values)
             {
+                if (Get(key) as string == value?.ToString())
+                    return;
                 if (value == null) values.Remove(key); else values[key] = value.ToString();
             }
             NotifyChange(key);

@@ -30,7 +30,7 @@ namespace VelneTra.Model
         public UserSession CurrentUser
         {
             get { return UserSession.Current; }
-            set { UserSession.Current = value; }
+            set { UserSession.Current = value ?? new UserSession(); }
         }
 
         public ObservableCollection<Track> MainTracks => Player.Current.Playlist;

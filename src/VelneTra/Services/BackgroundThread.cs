@@ -16,11 +16,13 @@ namespace VelneTra
 
         public static void Initialize()
         {
-            timers = new List<Timer>();
+            if (timers == null)
+                timers = new List<Timer>();
         }
 
         public static void Run(int delay, ThreadStart work)
         {
+            Initialize();
             Timer timer = null;
             timer = new Timer(o =>
             {

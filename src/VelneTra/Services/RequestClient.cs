@@ -73,6 +73,8 @@ namespace VelneTra
                 LastStatus = e.Response is HttpWebResponse r ? (int)r.StatusCode : -1;
                 if (LastStatus == 464 && UserSession.Current != null)
                     UserSession.Current.Session = null;
+                else if (LastStatus == -1 && UserSession.Current != null)
+                    UserSession.Current.IsOnline = false;
                 throw;
             }
         }

@@ -16,11 +16,11 @@ namespace VelneTra
 namespace VelneTra.View
 {
     /// <summary>
-    /// A page of the VelneTra web site, by its address relative to the service.
+    /// A page of the VelneTra web site, by its address relative to the service, opened with the user's session.
     /// </summary>
     public class WebDialogWindow : WebPageWindow
     {
-        public WebDialogWindow(string url) : base(ServerSettings.BaseUrl + url)
+        public WebDialogWindow(string url) : base(ServerSettings.BaseUrl + url + "&session=" + Model.UserSession.Current.Session)
         {
         }
     }
