@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace VelneTra.Common
 {
@@ -33,6 +34,10 @@ namespace VelneTra.Common
         public string Expand(string key, DialogOwner args, object fallback)
         {
             string text = texts.TryGetValue(key, out string value) ? value : key;
+            // A text that names a service method, such as {collection/name}, is the service's answer to the arguments.
+            Match method = Regex.Match(text, "^{(\\w+/\\w+)}$");
+            if (method.Success)
+                return RequestClient.GetInstance(false).Send(method.Groups[1].Value, args, null).Trim();
             foreach (KeyValuePair<string, string> arg in args)
                 text = text.Replace("{" + arg.Key + "}", arg.Value);
             return text.Contains('{') ? fallback as string ?? "" : text;
@@ -43,7 +48,7 @@ namespace VelneTra.Common
     {
         public const string BROWSE_YEAR_SNIMAK = "velnetra:genre:local";
         public const string BROWSE_STRIP_PUZZLE = "velnetra:genre:localall";
-        public const string EXPRESSION_KEY = "expression";
+        public const string EXPRESSION_KEY = "path";
         public const string COLLECTION_MISSING_MESSAGE = "CollectionMissingMessage";
         public const string COLLECTION_MISSING_CAPTION = "CollectionMissingCaption";
         public const string COLLECTION_ADD_QUESTION = "CollectionAddQuestion";

@@ -4,6 +4,8 @@ namespace VelneTra.Model
 {
     public sealed class FacebookFriend : BindableObject
     {
+        public const string LoadingStatus = "loading...";
+
         string m_status;
 
         public string Id { get; set; }
@@ -59,7 +61,7 @@ namespace VelneTra.Model
         public static void SetCurrentLoadingFriend(string lastFMUserName)
         {
             foreach (FacebookFriend f in Setting.Instance().FacebookRejectList.Where(f => f.LastFMUserName == lastFMUserName))
-                f.Status = "loading...";
+                f.Status = LoadingStatus;
         }
     }
 

@@ -15,14 +15,16 @@ namespace VelneTra.Model
 
         public string _parentPlaylistClassID;
         bool allowMetaData;
+        readonly bool inFolder;
 
         public TrackCollection(TrackCollectionType type, string name, string displayName, bool load)
         {
             Type = type;
             Name = name;
             DisplayName = displayName;
-            Device = new TrackDevice { IsLocal = type == TrackCollectionType.FolderList };
+            inFolder = type == TrackCollectionType.FolderList;
             Location = new TrackLocation { Path = type == TrackCollectionType.GenreList ? ResourceStrings.Lookup(7139) + ResourceStrings.Lookup(3162) + ":" + name : name };
+            Device = new TrackDevice { IsLocal = Location.Path.StartsWith(ResourceStrings.Lookup(59181)) };
             Url = Location.Path;
             if (load)
                 LoadContentsAsync();
@@ -57,12 +59,12 @@ namespace VelneTra.Model
 
         public bool NeedsRefresh()
         {
-            return !Device.IsLocal && (CacheRefresh || !LoadTried || Tracks.Count == 0);
+            return !inFolder && (CacheRefresh || !LoadTried || Tracks.Count == 0);
         }
 
         public void ReadOldSnimakFromFile()
         {
-            if (Device.IsLocal)
+            if (inFolder)
                 Replace(ReadFolder());
         }
 
@@ -70,7 +72,7 @@ namespace VelneTra.Model
         {
             LoadTried = false;
             Replace(new[] { new LazyTrack { Title = Name } });
-            if (Device.IsLocal)
+            if (inFolder)
                 Load();
             else
                 ThreadPool.QueueUserWorkItem(o => Load());
@@ -80,7 +82,7 @@ namespace VelneTra.Model
         {
             try
             {
-                Replace(Device.IsLocal ? ReadFolder() : ReadService());
+                Replace(inFolder ? ReadFolder() : ReadService());
                 CacheRefresh = false;
             }
             catch (Exception)
@@ -94,8 +96,9 @@ namespace VelneTra.Model
         {
             if (!Directory.Exists(Name))
                 return new Track[0];
-            return Directory.GetFiles(Name).Where(f => AudioExtensions.Contains(Path.GetExtension(f).ToLowerInvariant())).OrderBy(f => f)
-                .Select(f => new Track { Id = f, Uri = new Uri(f), Title = Path.GetFileNameWithoutExtension(f), Album = allowMetaData ? Path.GetFileName(Name) : "" }).ToList();
+            string[] files = Directory.GetFiles(Name).OrderBy(f => f).ToArray();
+            return files.Where(f => Path.GetExtension(f) == ".track").Select(f => Track.Parse(File.ReadAllText(f).Split('|')))
+                .Concat(files.Where(f => AudioExtensions.Contains(Path.GetExtension(f).ToLowerInvariant())).Select(f => new Track { Id = f, Uri = new Uri(f), Title = Path.GetFileNameWithoutExtension(f), Album = allowMetaData ? Path.GetFileName(Name) : "" })).ToList();
         }
 
         IEnumerable<Track> ReadService()
@@ -112,11 +115,14 @@ namespace VelneTra.Model
         public void Add(IEnumerable<Track> tracks)
         {
             List<Track> added = tracks.Where(t => !this.Any(o => o.GetTrackIdentity() == t.GetTrackIdentity())).GroupBy(t => t.GetTrackIdentity()).Select(g => g.First()).ToList();
-            if (Device.IsLocal)
+            if (inFolder)
             {
                 Directory.CreateDirectory(Name);
-                foreach (Track t in added.Where(t => t.Uri.IsFile))
-                    File.Copy(t.Uri.LocalPath, Path.Combine(Name, Path.GetFileName(t.Uri.LocalPath)), true);
+                foreach (Track t in added)
+                    if (t.Uri.IsFile)
+                        File.Copy(t.Uri.LocalPath, Path.Combine(Name, Path.GetFileName(t.Uri.LocalPath)), true);
+                    else
+                        File.WriteAllText(Path.Combine(Name, t.Id + ".track"), string.Join("|", t.Id, t.Title, t.Artist, t.Album, t.Uri));
             }
             Replace(this.Concat(added).ToList());
         }

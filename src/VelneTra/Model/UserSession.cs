@@ -37,6 +37,7 @@ namespace VelneTra.Model
             if (cached && IsLoaded)
                 return;
             FacebookFriend[] friends = RequestClient.Records(RequestClient.GetInstance(false).Send("friends", new DialogOwner(), null)).Select(FacebookFriend.Parse).ToArray();
+            string order = RequestClient.GetInstance(false).Send(URLs.Default.FacebookFeedSaveStatusURL, new DialogOwner(), null);
             ObservableCollection<FacebookFriend> shown = Setting.Instance().FacebookRejectList;
             lock (Friends)
             {
@@ -50,8 +51,19 @@ namespace VelneTra.Model
                     shown.Remove(f);
                 foreach (FacebookFriend f in friends.Where(f => !shown.Any(s => s.uri == f.uri)))
                     shown.Add(f);
+                foreach (FacebookFriend f in shown.OrderBy(f => Position(order, f)).ToList())
+                {
+                    shown.Remove(f);
+                    shown.Add(f);
+                }
             }
             IsLoaded = true;
+        }
+
+        static int Position(string order, FacebookFriend friend)
+        {
+            int at = order.IndexOf(friend.uri.Split(':')[2]);
+            return at < 0 ? int.MaxValue : at;
         }
     }
 }
