@@ -78,7 +78,7 @@ namespace VelneTra.Behaviours
             if (hyperlink == null)
                 return;
 
-            if (hyperlink.Tag != null && hyperlink.Tag.ToString().Contains(ResourceStrings.Lookup(7139)))
+            if (hyperlink.Tag != null && (hyperlink.Tag.ToString().Contains(ResourceStrings.Lookup(7139)) || hyperlink.Tag.ToString().StartsWith(ResourceStrings.Lookup(35573)) || hyperlink.Tag.ToString().StartsWith(ResourceStrings.Lookup(37844))))
             {
                 if (e.LeftButton == MouseButtonState.Pressed)
                 {

@@ -21,8 +21,8 @@ namespace VelneTra
 
         private void OnLeftPanelMouseMove(object sender, MouseEventArgs e)
         {
-            if (e.LeftButton == MouseButtonState.Pressed && LeftPanelMenu.SelectedItem is LeftPanelDataItem item)
-                DragDrop.DoDragDrop(LeftPanelMenu, new DataObject("MusicItemLeft", new DragPayload<LeftPanelDataItem>(LeftPanelMenu, new List<LeftPanelDataItem> { item })), DragDropEffects.Copy);
+            if (e.LeftButton == MouseButtonState.Pressed && LeftPanelMenu.SelectedItem is TrackCollectionDataItem item && item.TrackCollection.Type != TrackCollectionType.FolderList)
+                DragDrop.DoDragDrop(LeftPanelMenu, new DataObject("MusicItemLeft", new DragPayload<LeftPanelDataItem>(LeftPanelMenu, new List<LeftPanelDataItem> { item })), DragDropEffects.Copy | DragDropEffects.Move);
         }
     }
 }

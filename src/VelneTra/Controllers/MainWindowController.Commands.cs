@@ -86,10 +86,11 @@ namespace VelneTra.Controllers
         private bool CanAddPlaylist(CommandData d) => RetrieveStringCommand(d) != null;
         private bool CanAddFavourites(CommandData d) => SelectedTracks().Count > 0;
         private void OnAddFavourites(CommandData d) => dataSource.Favourites.PostCurrentCommand(new DragPayload<Track>(d.Source, SelectedTracks()), null);
-        private bool CanAddToPlaylist(CommandData d) => SelectedTracks().Count > 0 || FindHyperlink((d.Source as MenuItem)?.DataContext) != null;
+        private bool CanAddToPlaylist(CommandData d) => SelectedTracks().Count > 0 || FindHyperlink((d.Param as MenuItem)?.DataContext) != null;
         private void OnAddToPlaylist(CommandData d)
         {
-            ThreadPool.QueueUserWorkItem(new LoadTracksClosure { MenuSender = d.Source as MenuItem, ListSource = dataSource.SelectedPage?.Content, Controller = this, Command = d }.LoadTracks);
+            object shown = mMainWindow.PlayingTab.IsSelected ? mMainWindow.PlayingList : dataSource.SelectedPage?.Content;
+            ThreadPool.QueueUserWorkItem(new LoadTracksClosure { MenuSender = d.Param as MenuItem, ListSource = shown, Controller = this, Command = d }.LoadTracks);
         }
 
         private bool CanMoreLikeThis(CommandData d) => Online && SelectedTracks().Count == 1;
@@ -108,8 +109,29 @@ namespace VelneTra.Controllers
 
         private bool CanOpenHyperlink(CommandData d) => RetrieveStringCommand(d) != null;
         private void OnOpenHyperlink(CommandData d) => SendMusicMessage(RetrieveStringCommand(d), true);
-        private bool CanSendURI(CommandData d) => !string.IsNullOrEmpty(RetrieveStringCommand(d));
-        private void OnSendURI(CommandData d) => SendMusicMessage(RetrieveStringCommand(d) + ResourceStrings.Lookup(64020), true);
+        private bool CanSendURI(CommandData d)
+        {
+            string label = RetrieveStringCommand(d);
+            if (label == ResourceStrings.Lookup(7139) + ResourceStrings.Lookup(18102))
+                return CanNavigateBack();
+            if (label == ResourceStrings.Lookup(7139) + ResourceStrings.Lookup(18140))
+                return CanNavigateForward();
+            if (label == ResourceStrings.Lookup(7139) + ResourceStrings.Lookup(18131))
+                return CanRefreshPage();
+            return !string.IsNullOrEmpty(label);
+        }
+
+        private void OnSendURI(CommandData d)
+        {
+            string label = RetrieveStringCommand(d);
+            if ((d.Source as FrameworkElement)?.DataContext is FacebookFriend friend)
+            {
+                DialogClosure message = new DialogClosure { Owner = new DialogOwner { { "to", friend.UserId }, { "title", label }, { "body", label }, { "link", label } } };
+                BackgroundThread.Run(0, () => message.ShowDialog(null));
+            }
+            else
+                SendMusicMessage(label + ResourceStrings.Lookup(64020), true);
+        }
         private bool CanGetURI(CommandData d) => SelectedUri() != null;
         private void OnGetURI(CommandData d) => Clipboard.SetText(SelectedUri());
         private bool CanGetHttpLink(CommandData d) => SelectedUri() != null;
@@ -146,6 +168,7 @@ namespace VelneTra.Controllers
                 dataSource.Log("Sign-out: " + e.Message);
             }
             dataSource.SetSession(null);
+            dataSource.CurrentUser = null;
             Setting.Instance().Set("Password", null);
             mPlayer.Stop();
             mMainWindow.Dispatcher.BeginInvoke(new Action(() =>
@@ -247,8 +270,7 @@ namespace VelneTra.Controllers
 
         private void OpenItemById(string id)
         {
-            BackgroundThread.Run(0, () => ShowTracks(id, RequestClient.Records(RequestClient.GetInstance(false).Send("search", new DialogOwner { { "q", id } }, null))
-                .Select(Track.Parse).Where(new TrackMatchFilter { MatchValue = id }.Matches)));
+            ShowTracks(id, "item", new DialogOwner { { "id", id } });
         }
 
         private void ProcessCommand(string label, bool addToPanel)

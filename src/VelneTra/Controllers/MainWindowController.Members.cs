@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Net;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -69,9 +70,14 @@ namespace VelneTra.Controllers
             return data as Hyperlink;
         }
 
+        private IEnumerable<Track> ShownTracks()
+        {
+            return mMainWindow.PlayingTab.IsSelected ? dataSource.MainTracks : (dataSource.SelectedPage?.DataContext as TrackCollectionDataItem)?.TrackCollection;
+        }
+
         private List<Track> SelectedTracks()
         {
-            return (dataSource.ActiveTrackCollection ?? Enumerable.Empty<Track>()).Concat(dataSource.MainTracks).Where(t => t.IsSelected).Distinct().ToList();
+            return (ShownTracks() ?? Enumerable.Empty<Track>()).Where(t => t.IsSelected).ToList();
         }
 
         private TrackCollectionDataItem SelectedCollection()
@@ -87,7 +93,10 @@ namespace VelneTra.Controllers
         private string SelectedUri()
         {
             Track track = SelectedTracks().FirstOrDefault();
-            return track != null ? ResourceStrings.Lookup(21810) + track.Id : SelectedCollection()?.Path;
+            TrackCollection collection = SelectedCollection()?.TrackCollection;
+            if (track != null)
+                return track.Uri.IsFile ? null : ResourceStrings.Lookup(21810) + track.Id;
+            return collection == null || collection.Type == TrackCollectionType.FolderList ? null : collection.Location.Path;
         }
 
         private bool CheckOnline()
@@ -111,6 +120,21 @@ namespace VelneTra.Controllers
         private void InitializeTracks()
         {
             dataSource.UpdateCollectionControllers();
+            if (mMainWindow.Dispatcher.CheckAccess())
+                return;
+            List<FacebookFriend> loading = null;
+            InvokeOnUiThread(() => loading = Setting.Instance().FacebookRejectList.Where(f => f.Status == FacebookFriend.LoadingStatus).ToList());
+            foreach (FacebookFriend friend in loading)
+            {
+                try
+                {
+                    ShowTracks(friend.Name, RequestClient.Records(RequestClient.GetInstance(false).Send("item", new DialogOwner { { "id", friend.Id } }, null)).Select(Track.Parse));
+                }
+                finally
+                {
+                    friend.Status = friend.IsOnline ? "online" : "offline";
+                }
+            }
         }
 
         private void ShowTracks(string title, IEnumerable<Track> tracks)
@@ -152,7 +176,7 @@ namespace VelneTra.Controllers
                 InvokeOnUiThread(new ApplySkinState { Skin = Setting.Instance().Get("Skin") }.ApplySkin);
             else if (e.PropertyName == nameof(SoundOutputDriver))
             {
-                mPlayer.Stop();
+                mPlayer.Close();
                 mPlayer = AudioPlayer.Create(AudioDevice.GetDefault());
             }
         }
@@ -254,12 +278,25 @@ namespace VelneTra.Controllers
 
         public void DeleteAllMessagesAsync()
         {
-            MessageCenter.Instance.DeleteAll();
+            CallService("Delete all messages", MessageCenter.Instance.DeleteAll);
         }
 
         public void ReadMessage(List<Message> messages, bool read)
         {
-            ThreadPool.QueueUserWorkItem(o => MessageCenter.Instance.Mark(messages, read));
+            BackgroundThread.Run(0, () => CallService("Mark messages", () => MessageCenter.Instance.Mark(messages, read)));
+        }
+
+        private void CallService(string what, Action call)
+        {
+            try
+            {
+                call();
+            }
+            catch (WebException e)
+            {
+                dataSource.Log(what + ": " + e.Message);
+                ShowStatusMessage(GlobalRes.GetString(ResourceStrings.Lookup(28573), null), null, true);
+            }
         }
 
         private static IEnumerable<Message> Messages(CommandData d)
@@ -276,8 +313,8 @@ namespace VelneTra.Controllers
             InvokeOnUiThread(() =>
             {
                 TrackCollectionDataItem marked = dataSource.LeftPanelItems.OfType<TrackCollectionDataItem>().FirstOrDefault(i => i.IsDefault && i != dataSource.Favourites);
-                if (marked != null && dataSource.SelectedPage == null)
-                    SelectCollection(marked);
+                if (marked != null && LeftPanelMenu.SelectedIndex <= 0)
+                    LeftPanelMenu.SelectedItem = marked;
             });
         }
 
@@ -294,15 +331,15 @@ namespace VelneTra.Controllers
 
         private void CommandTogglePanelButton()
         {
-            mMainWindow.LeftPanelToggle.IsChecked = !mMainWindow.LeftPanelToggle.IsChecked;
+            mMainWindow.LeftPanelToggle.IsChecked = true;
         }
 
         private TrackCollectionDataItem NewPlaylist(string caption)
         {
             string name = Interaction.InputBox(caption, "VelneTra", "Playlist");
-            if (string.IsNullOrWhiteSpace(name))
-                return null;
             string folder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyMusic), "VelneTra", name);
+            if (string.IsNullOrWhiteSpace(name) || FindCollection(folder) != null)
+                return null;
             TrackCollectionDataItem item = new TrackCollectionDataItem(ResourceStrings.Lookup(3162), name, ResourceStrings.Lookup(3932), ResourceStrings.Lookup(4002),
                 new TrackCollection(TrackCollectionType.FolderList, folder, name, true), false);
             dataSource.LeftPanelItems.AddItem(item, true);
@@ -312,6 +349,7 @@ namespace VelneTra.Controllers
 
         private void SelectCollection(TrackCollectionDataItem item)
         {
+            dataSource.Player.Mode = TrackMode.Sequential;
             dataSource.ActiveTrackCollection = item.TrackCollection;
             dataSource.SelectedPage = item.Page;
             dataSource.UpdateCollectionControllers();
@@ -319,8 +357,6 @@ namespace VelneTra.Controllers
 
         public void SelectLeftPanelItem(LeftPanelDataItem item)
         {
-            if (fLeftPanelUpdating)
-                return;
             if (item is TrackCollectionDataItem collection)
                 SelectCollection(collection);
             else if (item != null)

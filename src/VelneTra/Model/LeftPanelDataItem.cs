@@ -101,16 +101,12 @@ namespace VelneTra.Model
         protected override UserControl CreatePage()
         {
             BindingOperations.EnableCollectionSynchronization(TrackCollection.Tracks, TrackCollection.Tracks);
-            ListView list = new ListView { ItemsSource = TrackCollection.Tracks, DisplayMemberPath = nameof(Track.Title), SelectionMode = SelectionMode.Extended };
-            list.SelectionChanged += (s, e) =>
-            {
-                foreach (Track t in e.AddedItems) t.IsSelected = true;
-                foreach (Track t in e.RemovedItems) t.IsSelected = false;
-            };
+            ListView list = new ListView { ItemsSource = TrackCollection.Tracks, DisplayMemberPath = nameof(Track.Title), SelectionMode = SelectionMode.Extended,
+                ItemContainerStyle = (Style)Application.Current.FindResource("TrackRow") };
             list.MouseMove += (s, e) =>
             {
                 if (e.LeftButton == MouseButtonState.Pressed && list.SelectedItems.Count > 0)
-                    DragDrop.DoDragDrop(list, new DataObject(DataFormats.Serializable, new DragPayload<Track>(list, list.SelectedItems.Cast<Track>().ToList())), DragDropEffects.Copy);
+                    DragDrop.DoDragDrop(list, new DataObject(DataFormats.Serializable, new DragPayload<Track>(list, list.SelectedItems.Cast<Track>().ToList())), DragDropEffects.Copy | DragDropEffects.Move);
             };
             return new UserControl { DataContext = this, Tag = Path, Content = list };
         }

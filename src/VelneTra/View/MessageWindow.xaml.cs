@@ -23,7 +23,7 @@ namespace VelneTra.View
 
         private void OnSend(object sender, RoutedEventArgs e)
         {
-            Request = new DialogOwner { { "to", to }, { "title", Title }, { "body", Body.Text } };
+            Request = new DialogOwner { { "to", to }, { "title", Subject.Text }, { "body", Body.Text } };
             DialogResult = true;
         }
     }

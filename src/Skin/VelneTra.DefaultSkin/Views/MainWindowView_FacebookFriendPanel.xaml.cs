@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Documents;
 using System.Threading;
+using System.Threading.Tasks;
 using VelneTra.Model;
 using Sentinels;
 
@@ -69,7 +70,7 @@ namespace VelneTra.DefaultSkin.Views
                     {
                         if (t.Items.Count > 0)
                         {
-                            targetUri = t.Items[0].Uri.ToString();
+                            targetUri = ResourceStrings.Lookup(21810) + t.Items[0].Id;
                         }
                     }
                 }
@@ -113,12 +114,13 @@ namespace VelneTra.DefaultSkin.Views
                                newIndex = VelneTra.Model.Setting.Instance().FacebookRejectList.IndexOf((sender as StackPanel).DataContext as FacebookFriend);
                            }
 
-                           FacebookFriend addPerson = VelneTra.Model.Setting.Instance().FacebookRejectList.FirstOrDefault(item => item.uri == targetUri);
+                           FacebookFriend addPerson = VelneTra.Model.Setting.Instance().FacebookRejectList.FirstOrDefault(item => item.fbURL == targetUri);
                            oldIndex = VelneTra.Model.Setting.Instance().FacebookRejectList.IndexOf(addPerson);
 
                            if (oldIndex != newIndex)
                            {
                                bool refresh = false;
+                               Task search = Task.CompletedTask;
 
                                if (oldIndex != -1)
                                {
@@ -129,7 +131,7 @@ namespace VelneTra.DefaultSkin.Views
                                {
                                    addPerson = VelneTra.Model.FacebookFriend.FromCustomURL(targetUri, true);
                                    refresh = true;
-                                   ThreadPool.QueueUserWorkItem((o) =>
+                                   search = Task.Run(() =>
                                    {
                                        try
                                        {
@@ -154,7 +156,7 @@ namespace VelneTra.DefaultSkin.Views
                                    sb.Append(ns.uri.Split(new char[] { ':' })[2]);
                                }
 
-                               ThreadPool.QueueUserWorkItem((o2) =>
+                               search.ContinueWith((o2) =>
                                {
                                    try
                                    {

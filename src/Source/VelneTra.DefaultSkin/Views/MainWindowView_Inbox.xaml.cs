@@ -38,6 +38,7 @@ namespace VelneTra.DefaultSkin.Views
         {
             ListViewItem item = VisualAncestorFinder.FindAncestor<ListViewItem>((Hyperlink)sender, true);
             Message message = item.DataContext as Message;
+            Details.DataContext = message;
 
             MainWindowController mw = MainWindowController.Instance;
 

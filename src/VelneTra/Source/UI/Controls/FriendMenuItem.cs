@@ -15,7 +15,7 @@ namespace VelneTra.UI
             if (converter == null)
                 converter = new StaticResourceConverter();
 
-            this.Loaded += delegate
+            this.SubmenuOpened += delegate
                                 {
                                     FillMenuItems();
                                 };
