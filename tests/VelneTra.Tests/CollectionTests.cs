@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Sentinels;
+using VelneTra.Common;
 using VelneTra.Model;
 using Xunit;
 
@@ -23,7 +24,9 @@ namespace VelneTra.Tests
             Assert.Equal("rock|Rock|genre|controls|default", new TrackCollectionDataItem("genre", "Rock", null, null, genre, true).StoredLine);
             TrackCollection folder = new TrackCollection(TrackCollectionType.FolderList, Folder, "", false) { HideControls = true };
             Assert.Equal(Folder + "|Mine|display", new TrackCollectionDataItem("genre", "Mine", null, null, folder, false).StoredLine);
-            Assert.True(folder.Device.IsLocal);
+            Assert.False(folder.Device.IsLocal);
+            Assert.False(genre.Device.IsLocal);
+            Assert.True(new TrackCollection(TrackCollectionType.GenreList, "localall", "", false).Device.IsLocal);
             Assert.Equal("velnetra:genre:rock", genre.Location.Path);
         }
 
@@ -42,11 +45,11 @@ namespace VelneTra.Tests
         {
             TrackCollection collection = new TrackCollection(TrackCollectionType.GenreList, "rock", "", true);
             WaitLoaded(collection);
-            Assert.Equal(new[] { "1", "2", "3", "4" }, collection.Select(t => t.Id));
+            Assert.Equal(new[] { "11", "12", "13", "14" }, collection.Select(t => t.Id));
             Assert.False(collection.NeedsRefresh());
             TrackCollection album = new TrackCollection(TrackCollectionType.AlbumList, "Asphalt", "", true);
             WaitLoaded(album);
-            Assert.Equal(new[] { "3", "4" }, album.Select(t => t.Id));
+            Assert.Equal(new[] { "13", "14" }, album.Select(t => t.Id));
         }
 
         [Fact]
@@ -65,16 +68,29 @@ namespace VelneTra.Tests
         }
 
         [Fact]
-        public void PostedTracksJoinCollectionOnce()
+        public void PostedTracksJoinCollectionOnceAndStayAfterReload()
         {
             string music = Directory.CreateDirectory(Path.Combine(Folder, "music")).FullName;
             File.WriteAllText(Path.Combine(music, "song.mp3"), "x");
             Track song = new Track { Id = "s", Uri = new Uri(Path.Combine(music, "song.mp3")) };
+            Track[] jazz = RequestClient.Records(RequestClient.GetInstance(false).Send("search", new DialogOwner { { "q", "Late Set" } }, null)).Select(Track.Parse).ToArray();
             TrackCollectionDataItem playlist = new TrackCollectionDataItem("genre", "List", null, null, new TrackCollection(TrackCollectionType.FolderList, Path.Combine(Folder, "list"), "", true), false);
-            playlist.PostCurrentCommand(new DragPayload<Track>(null, new System.Collections.Generic.List<Track> { song, song }), null);
-            playlist.PostCurrentCommand(new DragPayload<Track>(null, new System.Collections.Generic.List<Track> { song }), null);
-            Assert.Single(playlist.TrackCollection);
+            playlist.PostCurrentCommand(new DragPayload<Track>(null, new System.Collections.Generic.List<Track> { song, song, jazz[0] }), null);
+            playlist.PostCurrentCommand(new DragPayload<Track>(null, new System.Collections.Generic.List<Track> { song, jazz[1] }), null);
+            Assert.Equal(3, playlist.TrackCollection.Count());
             Assert.True(File.Exists(Path.Combine(Folder, "list", "song.mp3")));
+            TrackCollection reloaded = new TrackCollection(TrackCollectionType.FolderList, Path.Combine(Folder, "list"), "", true);
+            Assert.Equal(new[] { "15", "16", Path.Combine(Folder, "list", "song.mp3") }, reloaded.Select(t => t.GetTrackIdentity()));
+            Assert.Equal("Blue Hour", reloaded.First().Title);
+        }
+
+        [Fact]
+        public void AddedCollectionIsNamedByTheService()
+        {
+            GlobalRes res = GlobalRes.GetInstance(false);
+            Assert.Equal("Rock", res.Expand(@"\FavoritesSettings\", new DialogOwner { { Globals.EXPRESSION_KEY, "velnetra:genre:rock" } }, null));
+            Assert.Equal("", res.Expand(@"\FavoritesSettings\", new DialogOwner { { Globals.EXPRESSION_KEY, "rock" } }, null));
+            Assert.Equal("", res.Expand(@"\FavoritesSettings\", new DialogOwner { { Globals.EXPRESSION_KEY, "velnetra:genre:nosuch" } }, null));
         }
     }
 }

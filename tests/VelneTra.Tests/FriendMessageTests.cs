@@ -1,4 +1,7 @@
+using System;
 using System.Linq;
+using System.Reflection;
+using VelneTra.Controllers;
 using VelneTra.Model;
 using Xunit;
 
@@ -10,22 +13,36 @@ namespace VelneTra.Tests
         public void FriendsLoadFromService()
         {
             UserSession.Current.GetFriends(false);
-            FacebookFriend anna = Assert.Single(UserSession.Current.Friends);
-            Assert.Equal("velnetra:user:2", anna.uri);
-            Assert.Same(anna, Assert.Single(Setting.Instance().FacebookRejectList));
+            Assert.Equal(new[] { "velnetra:user:2", "velnetra:user:4" }, UserSession.Current.Friends.Select(f => f.uri));
+            Assert.Equal(UserSession.Current.Friends, Setting.Instance().FacebookRejectList);
         }
 
         [Fact]
-        public void CustomUrlBecomesFriendAndOrderIsSaved()
+        public void CustomUrlBecomesFriendAndSavedOrderIsApplied()
         {
             FacebookFriend tom = FacebookFriend.FromCustomURL("http://facebook.com/100003", true);
             Assert.StartsWith("0", tom.Id);
             RequestClient client = RequestClient.GetInstance(false);
             client.Send(URLs.Default.FacebookFriendSearchURL, new DialogOwner { { "uri", tom.uri }, { "fbURL", tom.fbURL } }, null);
+            client.Send(URLs.Default.FacebookFeedSaveStatusURL, new DialogOwner { { "status", "342" } }, null);
             UserSession.Current.GetFriends(false);
-            Assert.Contains(Setting.Instance().FacebookRejectList, f => f.Name == "Tom Kale");
-            client.Send(URLs.Default.FacebookFeedSaveStatusURL, new DialogOwner { { "status", "32" } }, null);
-            Assert.Equal("32", client.Send(URLs.Default.FacebookFeedSaveStatusURL, new DialogOwner(), null));
+            Assert.Equal(new[] { "Tom Kale", "Lena Roth", "Anna Berg" }, Setting.Instance().FacebookRejectList.Select(f => f.Name));
+        }
+
+        [Fact]
+        public void MessageSentToFriendReachesTheirInboxWithItsLink()
+        {
+            Type closure = typeof(MainWindowController).GetNestedType("DialogClosure", BindingFlags.NonPublic);
+            object message = Activator.CreateInstance(closure);
+            closure.GetField("Owner").SetValue(message, new DialogOwner { { "to", "100002" }, { "title", "Listen" }, { "body", "velnetra:item:15" }, { "link", "velnetra:item:15" } });
+            closure.GetMethod("ShowDialog").Invoke(message, new object[] { null });
+            UserSession.Current = new UserSession { Login = "anna", Credentials = "anna" };
+            RequestClient.GetInstance(true);
+            MessageCenter anna = new MessageCenter();
+            anna.Load();
+            Message received = anna.Messages.Single(m => m.Title == "Listen");
+            Assert.Equal("demo", received.Sender);
+            Assert.Equal("velnetra:item:15", received.Link);
         }
 
         [Fact]

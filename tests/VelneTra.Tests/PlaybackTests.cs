@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using NAudio.Wave;
 using VelneTra.Model;
 using Xunit;
@@ -8,12 +9,20 @@ namespace VelneTra.Tests
 {
     public class PlaybackTests : IDisposable
     {
+        // Like DirectSoundOut, it takes no volume other than 1; it hands on the samples it was given.
         sealed class SilentOutput : IWavePlayer
         {
+            IWaveProvider source;
             public PlaybackState PlaybackState { get; private set; }
-            public float Volume { get; set; }
+            public float Volume { get => 1f; set => Assert.Equal(1f, value); }
             public event EventHandler<StoppedEventArgs> PlaybackStopped;
-            public void Init(IWaveProvider waveProvider) { }
+            public void Init(IWaveProvider waveProvider) => source = waveProvider;
+            public short Level()
+            {
+                byte[] sample = new byte[2];
+                source.Read(sample, 0, 2);
+                return BitConverter.ToInt16(sample, 0);
+            }
             public void Play() => PlaybackState = PlaybackState.Playing;
             public void Pause() => PlaybackState = PlaybackState.Paused;
             public void Stop() => PlaybackState = PlaybackState.Stopped;
@@ -27,7 +36,7 @@ namespace VelneTra.Tests
         public PlaybackTests()
         {
             using (WaveFileWriter writer = new WaveFileWriter(file, new WaveFormat(8000, 16, 1)))
-                writer.Write(new byte[8000 * 2 * 30], 0, 8000 * 2 * 30);
+                writer.Write(Enumerable.Repeat((byte)0x20, 8000 * 2 * 30).ToArray(), 0, 8000 * 2 * 30);
             track = new Track { Id = "1", Uri = new Uri(file) };
         }
 
@@ -72,21 +81,27 @@ namespace VelneTra.Tests
         }
 
         [Fact]
-        public void VolumeStaysWithinRangeAndMuteRestores()
+        public void VolumeAndMuteChangeTheLevelWithinRange()
         {
-            AudioPlayer player = AudioPlayer.Create(new AudioDevice(() => new SilentOutput()));
+            SilentOutput output = null;
+            AudioPlayer player = AudioPlayer.Create(new AudioDevice(() => output = new SilentOutput()));
             player.Play(track);
             player.Volume += AudioPlayer.VolumeStep;
             Assert.Equal(1f, player.Volume);
+            short full = output.Level();
+            Assert.InRange(full, 8000, 8300);
             player.Volume = 0.05f;
             player.Volume -= AudioPlayer.VolumeStep;
             Assert.Equal(0f, player.Volume);
             player.Volume = 0.5f;
+            Assert.InRange(output.Level(), full / 2 - 2, full / 2 + 2);
             player.ToggleMute();
             Assert.True(player.IsMuted);
+            Assert.Equal(0, output.Level());
             player.ToggleMute();
             Assert.False(player.IsMuted);
             Assert.Equal(0.5f, player.Volume);
+            Assert.InRange(output.Level(), full / 2 - 2, full / 2 + 2);
         }
 
         [Fact]

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
+using System.Threading;
 using Sentinels;
 using VelneTra.Model;
 using Xunit;
@@ -11,8 +13,29 @@ namespace VelneTra.Tests
         [Fact]
         public void LicenceCheckRefuses()
         {
-            Assert.False(ParameterLookup.TryFetchParameter("some-key", ClientInfo.GetClientId(), out string key));
+            Assert.False(ParameterLookup.TryFetchParameter("result1", ClientInfo.GetClientId(), out string key));
             Assert.Null(key);
+        }
+
+        [Fact]
+        public void WorkQueuedBeforeInitializeRuns()
+        {
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            BackgroundThread.Run(0, done.Set);
+            BackgroundThread.Initialize();
+            Assert.True(done.Wait(5000));
+        }
+
+        [Fact]
+        public void UnchangedSettingRaisesNoChange()
+        {
+            List<string> changed = new List<string>();
+            Setting.Instance().Set(nameof(SoundOutputDriver), SoundOutputDriver.WaveOut);
+            Setting.Instance().PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+            Setting.Instance().Set(nameof(SoundOutputDriver), nameof(SoundOutputDriver.WaveOut));
+            Assert.Empty(changed);
+            Setting.Instance().Set(nameof(SoundOutputDriver), SoundOutputDriver.DirectSound);
+            Assert.Equal(new[] { nameof(SoundOutputDriver) }, changed);
         }
 
         [Fact]
@@ -42,6 +65,7 @@ namespace VelneTra.Tests
             StopService();
             Assert.Throws<WebException>(() => RequestClient.GetInstance(true));
             Assert.Equal(-1, RequestClient.LastStatus);
+            Assert.False(UserSession.Current.IsOnline);
         }
     }
 }
