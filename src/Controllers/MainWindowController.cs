@@ -186,7 +186,7 @@ namespace VelneTra.Controllers
                 var window = new MessageWindow(Globals.REMOVE_MESSAGE, friendObj.UserId, friendObj.Name, favoriteString, friendlyString);
                 bool? res4 = window.ShowDialog();
                 if (res4 == true)
-                    System.Threading.ThreadPool.QueueUserWorkItem(new DialogClosure { Owner = window.Request }.ShowDialog);
+                    BackgroundThread.Run(0, () => new DialogClosure { Owner = window.Request }.ShowDialog(null));
                 return;
             }
 

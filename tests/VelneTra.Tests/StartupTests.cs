@@ -48,8 +48,10 @@ namespace VelneTra.Tests
         }
 
         [Fact]
-        public void RefusedSessionIsDropped()
+        public void OnlyTheRefusedSessionIsDropped()
         {
+            Assert.Throws<WebException>(() => RequestClient.GetInstance(false).Send("messages", new DialogOwner { { "session", "old" } }, null));
+            Assert.NotNull(UserSession.Current.Session);
             StartService(System.IO.Path.Combine(AppContext.BaseDirectory, "data"));
             Assert.Throws<WebException>(() => RequestClient.GetInstance(false).Send("messages", new DialogOwner(), null));
             Assert.Equal(464, RequestClient.LastStatus);
@@ -66,6 +68,17 @@ namespace VelneTra.Tests
             Assert.Throws<WebException>(() => RequestClient.GetInstance(true));
             Assert.Equal(-1, RequestClient.LastStatus);
             Assert.False(UserSession.Current.IsOnline);
+        }
+
+        [Fact]
+        public void RequestThatReachesTheServiceGoesOnline()
+        {
+            int reconnected = 0;
+            RequestClient.Reconnected += () => reconnected++;
+            UserSession.Current.IsOnline = false;
+            RequestClient.GetInstance(false).Send("messages", new DialogOwner(), null);
+            Assert.True(UserSession.Current.IsOnline);
+            Assert.Equal(1, reconnected);
         }
     }
 }

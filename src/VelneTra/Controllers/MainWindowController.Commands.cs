@@ -169,6 +169,10 @@ namespace VelneTra.Controllers
             }
             dataSource.SetSession(null);
             dataSource.CurrentUser = null;
+            lock (Setting.Instance().FacebookRejectList)
+                Setting.Instance().FacebookRejectList.Clear();
+            lock (MessageCenter.Instance.Messages)
+                MessageCenter.Instance.Messages.Clear();
             Setting.Instance().Set("Password", null);
             mPlayer.Stop();
             mMainWindow.Dispatcher.BeginInvoke(new Action(() =>

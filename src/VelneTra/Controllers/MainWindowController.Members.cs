@@ -254,7 +254,7 @@ namespace VelneTra.Controllers
 
         private void LoadCollections(TrackCollectionDataItem item)
         {
-            Mouse.OverrideCursor = Cursors.Wait;
+            InvokeOnUiThread(() => Mouse.OverrideCursor = Cursors.Wait);
             ThreadPool.QueueUserWorkItem(new CollectionLoader { Owner = this, CollectionItem = item }.LoadCollections);
         }
 
@@ -274,6 +274,11 @@ namespace VelneTra.Controllers
         private void HideStatusMessage(string text)
         {
             InvokeOnUiThread(() => dataSource.StatusMessages.Remove(text));
+        }
+
+        private void OnReconnected()
+        {
+            mMainWindow.Dispatcher.BeginInvoke(new Action<string>(HideStatusMessage), GlobalRes.GetString(ResourceStrings.Lookup(28573), null));
         }
 
         public void DeleteAllMessagesAsync()

@@ -138,6 +138,7 @@ namespace VelneTra.Controllers
             mMainWindow.Deactivated += new EventHandler( OnMainWindowDeactivated );
             
             Setting.Instance().PropertyChanged += new PropertyChangedEventHandler( OnUserChanged );
+            RequestClient.Reconnected += new Action( OnReconnected );
 
             mHomePageCollectionView = CollectionViewSource.GetDefaultView( dataSource.HomePageItems )
                                                as ListCollectionView;

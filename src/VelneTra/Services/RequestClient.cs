@@ -24,6 +24,7 @@ namespace VelneTra
         static RequestClient instance;
 
         public static int LastStatus { get; private set; }
+        public static event Action Reconnected;
 
         public static RequestClient GetInstance(bool force)
         {
@@ -32,7 +33,6 @@ namespace VelneTra
                 if (instance == null || force)
                 {
                     UserSession user = UserSession.Current;
-                    user.Session = null;
                     string[] f = Post("login", new DialogOwner { { "user", user.Login ?? "" }, { "password", user.Credentials as string ?? "" } }).Split('|');
                     user.Session = f[0];
                     user.Id = f[1];
@@ -66,12 +66,17 @@ namespace VelneTra
             {
                 string body = Web.HttpClientHelper.Client(ServerSettings.BaseUrl + method, fields.ToDictionary(p => p.Key, p => (object)p.Value), false, true);
                 LastStatus = 200;
+                if (UserSession.Current != null && !UserSession.Current.IsOnline)
+                {
+                    UserSession.Current.IsOnline = true;
+                    Reconnected?.Invoke();
+                }
                 return body;
             }
             catch (WebException e)
             {
                 LastStatus = e.Response is HttpWebResponse r ? (int)r.StatusCode : -1;
-                if (LastStatus == 464 && UserSession.Current != null)
+                if (LastStatus == 464 && UserSession.Current != null && fields.TryGetValue("session", out string sent) && UserSession.Current.Session == sent)
                     UserSession.Current.Session = null;
                 else if (LastStatus == -1 && UserSession.Current != null)
                     UserSession.Current.IsOnline = false;
