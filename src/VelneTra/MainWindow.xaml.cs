@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using VelneTra.Controllers;
 using VelneTra.Model;
@@ -17,6 +18,11 @@ namespace VelneTra
         private void OnLeftPanelSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             MainWindowController.Instance.SelectLeftPanelItem(LeftPanelMenu.SelectedItem as LeftPanelDataItem);
+        }
+
+        private void OnPageShown(object sender, DataTransferEventArgs e)
+        {
+            MusicTab.IsSelected = true;
         }
 
         private void OnLeftPanelMouseMove(object sender, MouseEventArgs e)

@@ -53,7 +53,7 @@ namespace VelneTra.Tests
         }
 
         [Fact]
-        public void RenamedAndNewPlaylistSurviveReload()
+        public void PanelKeepsOneItemPerCollectionThroughRenameAndReload()
         {
             LeftPanelItemCollection panel = new LeftPanelItemCollection();
             TrackCollectionDataItem first = new TrackCollectionDataItem("genre", "First", null, null, new TrackCollection(TrackCollectionType.FolderList, Path.Combine(Folder, "1"), "", false), false);
@@ -61,10 +61,29 @@ namespace VelneTra.Tests
             panel.AddItem(new TrackCollectionDataItem("genre", "Second", null, null, new TrackCollection(TrackCollectionType.FolderList, Path.Combine(Folder, "2"), "", false), false), true);
             first.Name = "Renamed";
             panel.AddItem(first, true);
-            Assert.Equal(2, panel.Count);
+            TrackCollectionDataItem again = new TrackCollectionDataItem("genre", "Second", null, null, new TrackCollection(TrackCollectionType.FolderList, Path.Combine(Folder, "2"), "", false), false);
+            panel.AddItem(again, true);
+            Assert.Equal(new[] { first, again }, panel);
             typeof(Setting).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             string[] lines = (Setting.Instance().Get(ResourceStrings.Lookup(18670)) as string).Split('\n');
-            Assert.Equal(new[] { "Second", "Renamed" }, lines.Select(l => l.Split('|')[1]));
+            Assert.Equal(new[] { "Renamed", "Second" }, lines.Select(l => l.Split('|')[1]));
+        }
+
+        [Fact]
+        public void PlayingListFollowsTheCollectionLoadedIntoIt()
+        {
+            Player player = new Player();
+            TrackCollection rock = new TrackCollection(TrackCollectionType.GenreList, "rock", "", false);
+            player.Load(rock);
+            rock.LoadContentsAsync();
+            WaitLoaded(rock);
+            Assert.Equal(new[] { "11", "12", "13", "14" }, player.Playlist.Select(t => t.Id));
+            TrackCollection jazz = new TrackCollection(TrackCollectionType.GenreList, "jazz", "", true);
+            WaitLoaded(jazz);
+            player.Load(jazz);
+            rock.LoadContentsAsync();
+            WaitLoaded(rock);
+            Assert.Equal(new[] { "15", "16", "17", "18" }, player.Playlist.Select(t => t.Id));
         }
 
         [Fact]

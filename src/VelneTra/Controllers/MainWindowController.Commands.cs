@@ -36,7 +36,12 @@ namespace VelneTra.Controllers
         {
             Track track = TrackToPlay();
             if (!dataSource.MainTracks.Contains(track))
-                dataSource.UpdateCollectionControllers();
+            {
+                if (ShownTracks() is TrackCollection shown && shown.Contains(track))
+                    dataSource.Player.Load(shown);
+                else
+                    dataSource.UpdateCollectionControllers();
+            }
             mPlayer.Play(track);
         }
         private bool CanPause(CommandData d) => mPlayer.IsPlaying;
@@ -108,7 +113,7 @@ namespace VelneTra.Controllers
         #region Links
 
         private bool CanOpenHyperlink(CommandData d) => RetrieveStringCommand(d) != null;
-        private void OnOpenHyperlink(CommandData d) => SendMusicMessage(RetrieveStringCommand(d), true);
+        private void OnOpenHyperlink(CommandData d) => SendMusicMessage(RetrieveStringCommand(d) + ResourceStrings.Lookup(64020), true);
         private bool CanSendURI(CommandData d)
         {
             string label = RetrieveStringCommand(d);
@@ -302,9 +307,11 @@ namespace VelneTra.Controllers
                 panel.Children.Add(e);
             Window window = new Window { Title = "Preferences", Owner = mMainWindow, Content = panel, SizeToContent = SizeToContent.WidthAndHeight };
             ok.Click += (s, e) => window.DialogResult = true;
+            object driver = drivers.SelectedItem;
             if (window.ShowDialog() != true)
                 return;
-            Setting.Instance().Set(nameof(SoundOutputDriver), drivers.SelectedItem);
+            if (!Equals(drivers.SelectedItem, driver))
+                Setting.Instance().Set(nameof(SoundOutputDriver), drivers.SelectedItem);
             Setting.Instance().Set("Skin", skins.SelectedItem);
             Setting.Instance().Save();
         }

@@ -93,10 +93,10 @@ namespace VelneTra.Controllers
         private string SelectedUri()
         {
             Track track = SelectedTracks().FirstOrDefault();
-            TrackCollection collection = SelectedCollection()?.TrackCollection;
+            TrackCollection collection = ShownTracks() as TrackCollection;
             if (track != null)
                 return track.Uri.IsFile ? null : ResourceStrings.Lookup(21810) + track.Id;
-            return collection == null || collection.Type == TrackCollectionType.FolderList ? null : collection.Location.Path;
+            return collection?.Location.Path.StartsWith(ResourceStrings.Lookup(7139)) == true ? collection.Location.Path : null;
         }
 
         private bool CheckOnline()
@@ -348,7 +348,7 @@ namespace VelneTra.Controllers
             TrackCollectionDataItem item = new TrackCollectionDataItem(ResourceStrings.Lookup(3162), name, ResourceStrings.Lookup(3932), ResourceStrings.Lookup(4002),
                 new TrackCollection(TrackCollectionType.FolderList, folder, name, true), false);
             dataSource.LeftPanelItems.AddItem(item, true);
-            dataSource.SelectedPage = item.Page;
+            CollectionViewSource.GetDefaultView(dataSource.LeftPanelItems).MoveCurrentTo(item);
             return item;
         }
 

@@ -119,9 +119,12 @@ namespace VelneTra.Model
     {
         public void AddItem(LeftPanelDataItem item, bool store)
         {
-            if (!Contains(item))
-                Add(item);
             TrackCollectionDataItem collection = item as TrackCollectionDataItem;
+            LeftPanelDataItem same = this.OfType<TrackCollectionDataItem>().FirstOrDefault(i => i != item && i.TrackCollection.GetTrackCollectionIdentity() == collection?.TrackCollection.GetTrackCollectionIdentity());
+            if (same != null)
+                this[IndexOf(same)] = item;
+            else if (!Contains(item))
+                Add(item);
             if (!store || collection == null)
                 return;
             string key = ResourceStrings.Lookup(18670);

@@ -10,6 +10,7 @@ namespace VelneTra.Model
     {
         static readonly Random random = new Random();
         Track m_active;
+        TrackCollection m_source;
 
         public static Player Current { get; set; } = new Player();
 
@@ -23,6 +24,25 @@ namespace VelneTra.Model
             {
                 m_active = value;
                 NotifyChange(nameof(ActiveTrack));
+            }
+        }
+
+        public void Load(TrackCollection source)
+        {
+            if (m_source != null)
+                m_source.Loaded -= Refill;
+            m_source = source;
+            source.Loaded += Refill;
+            Refill();
+        }
+
+        void Refill()
+        {
+            lock (Playlist)
+            {
+                Playlist.Clear();
+                foreach (Track t in m_source)
+                    Playlist.Add(t);
             }
         }
 

@@ -40,6 +40,7 @@ namespace VelneTra.Model
         public string Url { get; set; }
         public ObservableCollection<Track> Tracks { get; } = new ObservableCollection<Track>();
         public bool LoadTried { get; private set; }
+        public event Action Loaded;
         public bool CheckForNewFiles { get; set; }
         public bool CacheRefresh { get; set; }
         public bool ReadFromFile { get; set; }
@@ -89,6 +90,7 @@ namespace VelneTra.Model
             {
                 Replace(new Track[0]);
             }
+            Loaded?.Invoke();
             LoadTried = true;
         }
 

@@ -82,14 +82,8 @@ namespace VelneTra.Model
 
         public void UpdateCollectionControllers()
         {
-            if (ActiveTrackCollection == null)
-                return;
-            lock (MainTracks)
-            {
-                MainTracks.Clear();
-                foreach (Track t in ActiveTrackCollection)
-                    MainTracks.Add(t);
-            }
+            if (ActiveTrackCollection != null)
+                Player.Load(ActiveTrackCollection);
         }
 
         public void Reload()
