@@ -13,7 +13,7 @@ namespace VelneTra.Tests
         public void FriendsLoadFromService()
         {
             UserSession.Current.GetFriends(false);
-            Assert.Equal(new[] { "velnetra:user:2", "velnetra:user:4" }, UserSession.Current.Friends.Select(f => f.uri));
+            Assert.Equal(new[] { "velnetra:user:2", "velnetra:user:4", "velnetra:user:21" }, UserSession.Current.Friends.Select(f => f.uri));
             Assert.Equal(UserSession.Current.Friends, Setting.Instance().FacebookRejectList);
         }
 
@@ -24,9 +24,9 @@ namespace VelneTra.Tests
             Assert.StartsWith("0", tom.Id);
             RequestClient client = RequestClient.GetInstance(false);
             client.Send(URLs.Default.FacebookFriendSearchURL, new DialogOwner { { "uri", tom.uri }, { "fbURL", tom.fbURL } }, null);
-            client.Send(URLs.Default.FacebookFeedSaveStatusURL, new DialogOwner { { "status", "342" } }, null);
+            client.Send(URLs.Default.FacebookFeedSaveStatusURL, new DialogOwner { { "status", "3,21,4,2" } }, null);
             UserSession.Current.GetFriends(false);
-            Assert.Equal(new[] { "Tom Kale", "Lena Roth", "Anna Berg" }, Setting.Instance().FacebookRejectList.Select(f => f.Name));
+            Assert.Equal(new[] { "Tom Kale", "Max Vogt", "Lena Roth", "Anna Berg" }, Setting.Instance().FacebookRejectList.Select(f => f.Name));
         }
 
         [Fact]

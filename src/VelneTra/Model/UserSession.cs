@@ -62,7 +62,7 @@ namespace VelneTra.Model
 
         static int Position(string order, FacebookFriend friend)
         {
-            int at = order.IndexOf(friend.uri.Split(':')[2]);
+            int at = order.Split(',').ToList().IndexOf(friend.uri.Split(':')[2]);
             return at < 0 ? int.MaxValue : at;
         }
     }

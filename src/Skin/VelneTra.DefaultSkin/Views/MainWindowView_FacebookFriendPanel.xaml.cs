@@ -68,7 +68,7 @@ namespace VelneTra.DefaultSkin.Views
                     t = e.Data.GetData(DataFormats.Serializable) as DragPayload<Track>;
                     if (t != null)
                     {
-                        if (t.Items.Count > 0)
+                        if (t.Items.Count > 0 && !t.Items[0].Uri.IsFile)
                         {
                             targetUri = ResourceStrings.Lookup(21810) + t.Items[0].Id;
                         }
@@ -153,7 +153,7 @@ namespace VelneTra.DefaultSkin.Views
                                StringBuilder sb = new StringBuilder();
                                foreach (FacebookFriend ns in VelneTra.Model.Setting.Instance().FacebookRejectList)
                                {
-                                   sb.Append(ns.uri.Split(new char[] { ':' })[2]);
+                                   sb.Append(sb.Length > 0 ? "," : "").Append(ns.uri.Split(new char[] { ':' })[2]);
                                }
 
                                search.ContinueWith((o2) =>
@@ -182,6 +182,7 @@ namespace VelneTra.DefaultSkin.Views
             if (!String.IsNullOrEmpty(targetUri))
             {
                 Commands.Commands.SendURICommand.Execute(targetUri, (IInputElement)sender);
+                e.Handled = true;
             }
         }
 
