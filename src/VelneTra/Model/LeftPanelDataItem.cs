@@ -120,7 +120,8 @@ namespace VelneTra.Model
         public void AddItem(LeftPanelDataItem item, bool store)
         {
             TrackCollectionDataItem collection = item as TrackCollectionDataItem;
-            LeftPanelDataItem same = this.OfType<TrackCollectionDataItem>().FirstOrDefault(i => i != item && i.TrackCollection.GetTrackCollectionIdentity() == collection?.TrackCollection.GetTrackCollectionIdentity());
+            string id = collection?.TrackCollection.GetTrackCollectionIdentity();
+            LeftPanelDataItem same = this.OfType<TrackCollectionDataItem>().FirstOrDefault(i => i != item && i.TrackCollection.GetTrackCollectionIdentity() == id);
             if (same != null)
                 this[IndexOf(same)] = item;
             else if (!Contains(item))
@@ -128,7 +129,6 @@ namespace VelneTra.Model
             if (!store || collection == null)
                 return;
             string key = ResourceStrings.Lookup(18670);
-            string id = collection.TrackCollection.GetTrackCollectionIdentity();
             List<string> lines = ((Setting.Instance().Get(key) as string) ?? "").Split('\n').Where(l => l != "" && l.Split('|')[0] != id).ToList();
             lines.Add(collection.StoredLine);
             Setting.Instance().Set(key, string.Join("\n", lines));
