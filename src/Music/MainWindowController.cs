@@ -182,7 +182,7 @@ namespace VelneTra.Controllers
 
 					foreach (LeftPanelDataItem Item in Parent.Owner.dataSource.LeftPanelItems.ToList()) {
 						TrackCollectionDataItem CollectionItem = Item as TrackCollectionDataItem;
-						if (CollectionItem != null && CollectionItem.Category == ResourceStrings.Lookup(3162)) {
+						if (CollectionItem != null && (CollectionItem.Category == ResourceStrings.Lookup(3162) || CollectionItem.Category == "AlbumTitle")) {
 							Collections.Add(CollectionItem.TrackCollection.GetTrackCollectionIdentity(), CollectionItem);
 							Parent.Owner.dataSource.LeftPanelItems.Remove(CollectionItem);
 						}
@@ -197,7 +197,8 @@ namespace VelneTra.Controllers
 						return;
 					}
 					SelectedItem.IsSelected = true;
-					Parent.Owner.dataSource.SelectedPage = SelectedItem.Page;
+					if (Parent.Owner.dataSource.SelectedPage != SelectedItem.Page)
+						Parent.Owner.dataSource.SelectedPage = SelectedItem.Page;
 				}
 			}
 

@@ -362,9 +362,11 @@ namespace VelneTra.Controllers
 
         public void SelectLeftPanelItem(LeftPanelDataItem item)
         {
+            if (item == null || item.Page == dataSource.SelectedPage)
+                return;
             if (item is TrackCollectionDataItem collection)
                 SelectCollection(collection);
-            else if (item != null)
+            else
                 dataSource.SelectedPage = item.Page;
         }
 

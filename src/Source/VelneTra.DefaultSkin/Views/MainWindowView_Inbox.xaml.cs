@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -20,6 +22,18 @@ namespace VelneTra.DefaultSkin.Views
         {
             InitializeComponent();
             DataContext = this;
+            MessageCenter.Instance.Messages.CollectionChanged += OnMessagesChanged;
+        }
+
+        private void OnMessagesChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            Dispatcher.BeginInvoke(new Action(HideRemovedMessage));
+        }
+
+        private void HideRemovedMessage()
+        {
+            if (!MessageCenter.Instance.Messages.Contains(Details.DataContext as Message))
+                Details.DataContext = null;
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
