@@ -32,8 +32,9 @@ namespace VelneTra.DefaultSkin.Views
 
         private void HideRemovedMessage()
         {
-            if (!MessageCenter.Instance.Messages.Contains(Details.DataContext as Message))
-                Details.DataContext = null;
+            lock (MessageCenter.Instance.Messages)
+                if (!MessageCenter.Instance.Messages.Contains(Details.DataContext as Message))
+                    Details.DataContext = null;
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
