@@ -197,6 +197,7 @@ namespace VelneTra.Controllers
 						return;
 					}
 					SelectedItem.IsSelected = true;
+					Parent.Owner.LeftPanelMenu.SelectedItem = SelectedItem;
 					if (Parent.Owner.dataSource.SelectedPage != SelectedItem.Page)
 						Parent.Owner.dataSource.SelectedPage = SelectedItem.Page;
 				}

@@ -362,7 +362,7 @@ namespace VelneTra.Controllers
 
         public void SelectLeftPanelItem(LeftPanelDataItem item)
         {
-            if (item == null || item.Page == dataSource.SelectedPage)
+            if (item == null || fLeftPanelUpdating && item.Page == dataSource.SelectedPage)
                 return;
             if (item is TrackCollectionDataItem collection)
                 SelectCollection(collection);
