@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 
 using System.Windows.Threading;
+using System.Threading;
 using System.Windows.Controls;
 using System.Windows.Documents;
 
@@ -245,6 +246,7 @@ namespace VelneTra.Controllers
                 {
                     Controller.dataSource.Reload();
                 }
+                Monitor.Enter(Controller.leftPanelLock);
                 IEnumerator<LeftPanelDataItem> enumerator = PanelEnumeratorFactory.Invoke(Controller.dataSource.LeftPanelItems);
                 try
                 {
@@ -270,6 +272,7 @@ namespace VelneTra.Controllers
                     {
                         DisposableReleaser.Invoke(enumerator);
                     }
+                    Monitor.Exit(Controller.leftPanelLock);
                 }
             }
         }

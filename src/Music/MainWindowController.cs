@@ -8,6 +8,7 @@ using System.ComponentModel;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Threading;
+using System.Threading;
 
 using VelneTra.Model;
 using VelneTra.Commands;
@@ -35,6 +36,7 @@ namespace VelneTra.Controllers
 
 			public void LoadCollections(object state)
 			{
+				Monitor.Enter(Owner.leftPanelLock);
 				try {
 					PanelRefresher Refresher = new PanelRefresher();
 					Refresher.Parent = this;
@@ -157,6 +159,7 @@ namespace VelneTra.Controllers
 				} finally {
 					Owner.fLeftPanelUpdating = false;
 					Owner.InvokeOnUiThread(new Action(RefreshListView));
+					Monitor.Exit(Owner.leftPanelLock);
 				}
 			}
 

@@ -31,6 +31,7 @@ namespace VelneTra.Controllers
         private ListCollectionView MainTracksCollectionView;
         private ListCollectionView mHomePageCollectionView;
         private bool fLeftPanelUpdating;
+        private readonly object leftPanelLock = new object();
         private string serviceInformation = "";
 
         public static MainWindowController Instance => ControllerRegistry.Controller as MainWindowController;
