@@ -100,7 +100,7 @@ namespace VelneTra.Controllers
                     }
                     else
                     {
-                        twitterUserName = lastFMUserName.Substring(14);
+                        twitterUserName = lastFMUserName.StartsWith(ResourceStrings.Lookup(7139) + "user:") ? lastFMUserName.Substring(14) : lastFMUserName;
                     }
                     
                     if (facebookFriend == null)
@@ -115,7 +115,10 @@ namespace VelneTra.Controllers
                         vc.Add(Constants.STATUS, twitterUserName);
 
                         string response = RequestClient.GetInstance(false).Send(Constants.GET_SPYGLASS, vc, null);
-                        UserSession.Current.Friends.Add(facebookFriend);
+                        if (!UserSession.Current.Friends.Contains(facebookFriend))
+                        {
+                            UserSession.Current.Friends.Add(facebookFriend);
+                        }
                         StartBackgroundWork();
 
                         if (facebookFriend != null)

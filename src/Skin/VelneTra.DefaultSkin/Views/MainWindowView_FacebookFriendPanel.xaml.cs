@@ -168,7 +168,10 @@ namespace VelneTra.DefaultSkin.Views
                                            UserSession.Current.GetFriends(false);
                                        }
                                    }
-                                   catch { }
+                                   catch (Exception ex)
+                                   {
+                                       UserDataContext.Instance.Log("Friend order: " + ex.Message);
+                                   }
                                });
                            }
 

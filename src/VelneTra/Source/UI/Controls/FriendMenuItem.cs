@@ -33,6 +33,7 @@ namespace VelneTra.UI
                 item = new MenuItem();
 
                 item.Header = friend.Name;
+                item.DataContext = friend;
                 item.Command = Commands.Commands.SendMessageCommand;
                 item.CommandParameter = item;
                 this.Items.Add(item);
