@@ -101,6 +101,8 @@ namespace VelneTra.Tests
             TrackCollection reloaded = new TrackCollection(TrackCollectionType.FolderList, Path.Combine(Folder, "list"), "", true);
             Assert.Equal(new[] { "15", "16", Path.Combine(Folder, "list", "song.mp3") }, reloaded.Select(t => t.GetTrackIdentity()));
             Assert.Equal("Blue Hour", reloaded.First().Title);
+            playlist.PostCurrentCommand(new DragPayload<Track>(null, new System.Collections.Generic.List<Track> { new Track { Id = "../7", Uri = jazz[0].Uri } }), null);
+            Assert.Contains("../7", new TrackCollection(TrackCollectionType.FolderList, Path.Combine(Folder, "list"), "", true).Select(t => t.GetTrackIdentity()));
         }
 
         [Fact]

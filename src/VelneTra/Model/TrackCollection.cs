@@ -86,9 +86,10 @@ namespace VelneTra.Model
                 Replace(inFolder ? ReadFolder() : ReadService());
                 CacheRefresh = false;
             }
-            catch (Exception)
+            catch (Exception e)
             {
                 Replace(new Track[0]);
+                UserDataContext.Instance.Log("Collection " + Name + ": " + e.Message);
             }
             Loaded?.Invoke();
             LoadTried = true;
@@ -124,7 +125,7 @@ namespace VelneTra.Model
                     if (t.Uri.IsFile)
                         File.Copy(t.Uri.LocalPath, Path.Combine(Name, Path.GetFileName(t.Uri.LocalPath)), true);
                     else
-                        File.WriteAllText(Path.Combine(Name, t.Id + ".track"), string.Join("|", t.Id, t.Title, t.Artist, t.Album, t.Uri));
+                        File.WriteAllText(Path.Combine(Name, Uri.EscapeDataString(t.Id) + ".track"), string.Join("|", t.Id, t.Title, t.Artist, t.Album, t.Uri));
             }
             Replace(this.Concat(added).ToList());
         }
