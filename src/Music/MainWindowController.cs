@@ -147,6 +147,8 @@ namespace VelneTra.Controllers
 						NewCollection.LoadContentsAsync();
 
 						if (IsActiveCollection) {
+							while (!NewCollection.LoadTried)
+								Thread.Sleep(50);
 							if (Matcher.Query != null) {
 								Track Track = NewCollection.FirstOrDefault<Track>(Matcher.Matches);
 								if (Track != null)

@@ -120,9 +120,11 @@ namespace VelneTra.Controllers
 
         private void InitializeTracks()
         {
-            dataSource.UpdateCollectionControllers();
             if (mMainWindow.Dispatcher.CheckAccess())
+            {
+                dataSource.UpdateCollectionControllers();
                 return;
+            }
             List<FacebookFriend> loading = null;
             InvokeOnUiThread(() => loading = Setting.Instance().FacebookRejectList.Where(f => f.Status == FacebookFriend.LoadingStatus).ToList());
             foreach (FacebookFriend friend in loading)
