@@ -75,7 +75,7 @@ namespace VelneTra.Behaviours
                 return; // a drag is already in progress
 
             Hyperlink hyperlink = sender as Hyperlink;
-            if (hyperlink == null)
+            if (hyperlink == null || !GetIsDraggable(hyperlink))
                 return;
 
             if (hyperlink.Tag != null && (hyperlink.Tag.ToString().Contains(ResourceStrings.Lookup(7139)) || hyperlink.Tag.ToString().StartsWith(ResourceStrings.Lookup(35573)) || hyperlink.Tag.ToString().StartsWith(ResourceStrings.Lookup(37844))))

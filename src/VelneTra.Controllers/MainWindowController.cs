@@ -182,7 +182,10 @@ namespace VelneTra.Controllers
                             return;
                         case 4:
                             if (!Owner.ControlPressed()) { return; }
-                            Owner.OpenItemById(bits[2]);
+                            if (bits.Length > 2)
+                            {
+                                Owner.OpenItemById(bits[2]);
+                            }
                             return;
                         case 5:
                             if (!Owner.ControlPressed()) { return; }
