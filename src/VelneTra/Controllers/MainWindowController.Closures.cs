@@ -6,6 +6,7 @@ using System.Windows.Threading;
 using System.Threading;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Windows.Input;
 
 using System.Windows;
 
@@ -28,13 +29,13 @@ namespace VelneTra.Controllers
                 {
                     if (Context.SelectedItem != null)
                     {
-                        if ((object)ItemDataGetter.Invoke(Context.SelectedItem) == (object)ItemDataGetter.Invoke(Item))
+                        if (Context.SelectedItem.Page == Item.Page)
                         {
                             Context.SelectedItem = null;
                         }
                     }
-                    Mantle.Invoke(Rampart.Invoke(Owner.Owner.dataSource), ItemDataGetter.Invoke(Item));
-                    Owner.Owner.SelectItemData(ItemDataGetter.Invoke(Item));
+                    Owner.Owner.dataSource.Pages.Remove(Item.Page);
+                    Owner.Owner.SelectItemData(Item.Page);
                 }
             }
 
@@ -46,7 +47,7 @@ namespace VelneTra.Controllers
 
                 public bool Matches(Track track)
                 {
-                    return Sentinels.StringComparer.Call(track.GetTrackIdentity(), Query);
+                    return track.GetTrackIdentity() == Query;
                 }
             }
         }
@@ -78,34 +79,34 @@ namespace VelneTra.Controllers
                     refreshAction = new Action(ClearBusyState);
                 }
                 Controller.InvokeOnUiThread(refreshAction);
-                selection.Tracks = TrackListFactory.Call();
+                selection.Tracks = new List<Track>();
                 selection.Link = null;
                 selection.Header = null;
                 MainWindowController.RetrieveStringCommand(Command);
                 Controller.InvokeOnUiThread(new Action(selection.ResolveLink));
                 if (selection.Link != null)
                 {
-                    if (StringPrefixChecker.Invoke(selection.Header, ResourceStrings.Lookup(64387)))
+                    if (selection.Header.StartsWith(ResourceStrings.Lookup(64387)))
                     {
-                        TrackCollection collection = new TrackCollection(TrackCollectionType.AlbumList, StringContainsChecker.Invoke(selection.Header, ResourceStrings.Lookup(18389), ""), "", true);
-                        while (BooleanNegator.Invoke(LoadTriedGetter.Invoke(collection)))
+                        TrackCollection collection = new TrackCollection(TrackCollectionType.AlbumList, selection.Header.Replace(ResourceStrings.Lookup(18389), ""), "", true);
+                        while (!collection.LoadTried)
                         {
-                            ThreadSleeper.Call(100);
+                            Thread.Sleep(100);
                         }
-                        IEnumerator<Track> enumerator = TrackEnumeratorFactory.Invoke(collection);
+                        IEnumerator<Track> enumerator = collection.GetEnumerator();
                         try
                         {
-                            while (EnumeratorAdvancer.Invoke(enumerator))
+                            while (enumerator.MoveNext())
                             {
-                                Track track = EnumeratorCurrent.Invoke(enumerator);
-                                ListAdder.Invoke(selection.Tracks, track);
+                                Track track = enumerator.Current;
+                                selection.Tracks.Add(track);
                             }
                         }
                         finally
                         {
                             if (enumerator != null)
                             {
-                                DisposableReleaser.Invoke(enumerator);
+                                enumerator.Dispose();
                             }
                         }
                     }
@@ -115,7 +116,7 @@ namespace VelneTra.Controllers
 
             private static void ClearBusyState()
             {
-                PoolHolder.Call(SentinelFifteen.Call());
+                Mouse.OverrideCursor = Cursors.Wait;
             }
 
             private sealed class ListSelectionClosure
@@ -130,7 +131,7 @@ namespace VelneTra.Controllers
                     object data;
                     if (Parent.MenuSender != null)
                     {
-                        data = MenuItemDataGetter.Invoke((MenuItem)Parent.MenuSender);
+                        data = ((MenuItem)Parent.MenuSender).DataContext;
                     }
                     else
                     {
@@ -139,7 +140,7 @@ namespace VelneTra.Controllers
                     Link = MainWindowController.FindHyperlink(data);
                     if (Link != null)
                     {
-                        Header = UriStringGetter.Invoke(NavigateUriGetter.Invoke(Link));
+                        Header = Link.NavigateUri.ToString();
                     }
                 }
 
@@ -148,45 +149,45 @@ namespace VelneTra.Controllers
                     if (Parent.ListSource is ListView)
                     {
                         ListView listView = Parent.ListSource as ListView;
-                        ListItemDataResolver.Invoke(listView);
+                        listView.UpdateLayout();
                         int index = 0;
-                        while (index < ItemCountGetter.Invoke(ItemsGetter.Invoke(listView)))
+                        while (index < listView.Items.Count)
                         {
-                            Track track = ItemAtGetter.Invoke(ItemsGetter.Invoke(listView), index) as Track;
-                            if (ConfigLoader.Invoke(SelectedItemsGetter.Invoke(listView), track))
+                            Track track = listView.Items[index] as Track;
+                            if (listView.SelectedItems.Contains(track))
                             {
-                                ListAdder.Invoke(Tracks, track);
+                                Tracks.Add(track);
                             }
                             index++;
                         }
                     }
-                    if (TrackCountGetter.Invoke(Tracks) > 0)
+                    if (Tracks.Count > 0)
                     {
                         LeftPanelDataItem target = null;
-                        string key = Parent.MenuSender == null ? null : NullMarker.Invoke((MenuItem)Parent.MenuSender);
+                        string key = Parent.MenuSender == null ? null : ((MenuItem)Parent.MenuSender).Tag as string;
                         if (LeftPanelDataItem.GetCurrent() != null)
                         {
                             LeftPanelDataItem.GetCurrent().ClearSelectedTrackCollection();
                         }
-                        IEnumerator<LeftPanelDataItem> enumerator = PanelEnumeratorFactory.Invoke(Parent.Controller.dataSource.LeftPanelItems);
+                        IEnumerator<LeftPanelDataItem> enumerator = Parent.Controller.dataSource.LeftPanelItems.GetEnumerator();
                         try
                         {
-                            while (EnumeratorAdvancer.Invoke(enumerator))
+                            while (enumerator.MoveNext())
                             {
-                                LeftPanelDataItem panelItem = PanelEnumeratorCurrent.Invoke(enumerator);
-                                if (StringEmptyChecker.Call(key))
+                                LeftPanelDataItem panelItem = enumerator.Current;
+                                if (string.IsNullOrEmpty(key))
                                 {
-                                    if (Sentinels.StringComparer.Call(TrackCollectionIdGetter.Invoke(panelItem), ResourceStrings.Lookup(3179)))
+                                    if ((panelItem as TrackCollectionDataItem)?.TrackCollection._parentPlaylistClassID == ResourceStrings.Lookup(3179))
                                     {
                                         target = panelItem;
                                         break;
                                     }
                                 }
-                                if (!StringEmptyChecker.Call(key) && (object)panelItem is TrackCollectionDataItem)
+                                if (!string.IsNullOrEmpty(key) && panelItem is TrackCollectionDataItem)
                                 {
-                                    if (((TrackCollectionDataItem)(object)panelItem).TrackCollection != null)
+                                    if (((TrackCollectionDataItem)panelItem).TrackCollection != null)
                                     {
-                                        if (Sentinels.StringComparer.Call(((TrackCollectionDataItem)(object)panelItem).TrackCollection.GetTrackCollectionIdentity(), key))
+                                        if (((TrackCollectionDataItem)panelItem).TrackCollection.GetTrackCollectionIdentity() == key)
                                         {
                                             target = panelItem;
                                             break;
@@ -199,7 +200,7 @@ namespace VelneTra.Controllers
                         {
                             if (enumerator != null)
                             {
-                                DisposableReleaser.Invoke(enumerator);
+                                enumerator.Dispose();
                             }
                         }
                         if (target != null)
@@ -207,7 +208,7 @@ namespace VelneTra.Controllers
                             target.PostCurrentCommand(new DragPayload<Track>(Parent.ListSource, Tracks), null);
                         }
                     }
-                    PoolHolder.Call(null);
+                    Mouse.OverrideCursor = null;
                 }
             }
         }
@@ -237,28 +238,28 @@ namespace VelneTra.Controllers
                 if (Attempts == 3)
                 {
                     Controller.HideStatusMessage(GlobalRes.GetString(ResourceStrings.Lookup(28781), null));
-                    DefaultStamp.Invoke(Controller.dataSource, false);
+                    Controller.dataSource.SetOfflineMode(false);
                     Controller.ShowStatusMessage(GlobalRes.GetString(ResourceStrings.Lookup(28573), null), null, true);
                     return;
                 }
                 Controller.HideStatusMessage(GlobalRes.GetString(ResourceStrings.Lookup(28573), null));
-                if (CountGetter.Invoke(Controller.dataSource.LeftPanelItems) == 0)
+                if (Controller.dataSource.LeftPanelItems.Count == 0)
                 {
                     Controller.dataSource.Reload();
                 }
                 Monitor.Enter(Controller.leftPanelLock);
-                IEnumerator<LeftPanelDataItem> enumerator = PanelEnumeratorFactory.Invoke(Controller.dataSource.LeftPanelItems);
+                IEnumerator<LeftPanelDataItem> enumerator = Controller.dataSource.LeftPanelItems.GetEnumerator();
                 try
                 {
-                    while (EnumeratorAdvancer.Invoke(enumerator))
+                    while (enumerator.MoveNext())
                     {
-                        LeftPanelDataItem panelItem = PanelEnumeratorCurrent.Invoke(enumerator);
-                        TrackCollectionDataItem collectionItem = (object)panelItem as TrackCollectionDataItem;
+                        LeftPanelDataItem panelItem = enumerator.Current;
+                        TrackCollectionDataItem collectionItem = panelItem as TrackCollectionDataItem;
                         if (collectionItem != null)
                         {
                             if (collectionItem.TrackCollection != null)
                             {
-                                if ((bool)collectionItem.TrackCollection.NeedsRefresh())
+                                if (collectionItem.TrackCollection.NeedsRefresh())
                                 {
                                     Controller.RefreshCollection(collectionItem.TrackCollection);
                                 }
@@ -270,7 +271,7 @@ namespace VelneTra.Controllers
                 {
                     if (enumerator != null)
                     {
-                        DisposableReleaser.Invoke(enumerator);
+                        enumerator.Dispose();
                     }
                     Monitor.Exit(Controller.leftPanelLock);
                 }

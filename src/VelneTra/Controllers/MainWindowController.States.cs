@@ -22,10 +22,10 @@ namespace VelneTra.Controllers
         {
             public void ApplySkin()
             {
-                object context = PropertyReader.Invoke(ObjectCastResolver.Invoke(CurrentUserProvider.Current()));
+                object context = Application.Current.MainWindow.DataContext;
                 App.SetSkin(Skin);
-                PropertyWriter.Invoke(ObjectCastResolver.Invoke(CurrentUserProvider.Current()), null);
-                PropertyWriter.Invoke(ObjectCastResolver.Invoke(CurrentUserProvider.Current()), context);
+                Application.Current.MainWindow.DataContext = null;
+                Application.Current.MainWindow.DataContext = context;
             }
         }
 
@@ -38,7 +38,7 @@ namespace VelneTra.Controllers
                 try
                 {
                     DialogOwner request = new DialogOwner();
-                    RequestFieldSetter.Invoke(request, ResourceStrings.Lookup(18846), Tracks.GetTrackCollectionIdentity());
+                    request[ResourceStrings.Lookup(18846)] = Tracks.GetTrackCollectionIdentity();
                     string response = RequestClient.GetInstance(false).Send(ResourceStrings.Lookup(63964), request, null);
                 }
                 catch
@@ -53,7 +53,7 @@ namespace VelneTra.Controllers
 
             public bool IsNotExcluded(Track track)
             {
-                return !SentinelThirteen.Invoke(ExcludedTracks, track);
+                return !ExcludedTracks.Contains(track);
             }
         }
 

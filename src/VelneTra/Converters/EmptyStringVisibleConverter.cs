@@ -26,7 +26,7 @@ namespace VelneTra.Converters
 		{
 			try
 			{
-				throw ConversionExceptions.Create();
+				throw new NotSupportedException();
 			}
 			catch (Exception ex)
 			{
