@@ -64,12 +64,4 @@ namespace VelneTra.Common
         public const string MESSAGE_QUERY_KEY = "&text=";
         public const string RECIPIENT_QUERY_KEY = "&to=";
     }
-
-    public static class WebUtil
-    {
-        public static string UrlEncode(string s)
-        {
-            return Uri.EscapeDataString(s);
-        }
-    }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net;
 using System.Windows;
 using System.Windows.Controls;
 using System.Collections.Generic;
@@ -193,13 +194,13 @@ namespace VelneTra.Controllers
             if (d.Sender is string)
             {
                 string toptions = Strina(d.Sender.ToString());
-                friendFavoriteString = string.Concat(Globals.FAVORITE_FRIEND_PATH, Globals.ApplicationId, Globals.MESSAGE_QUERY_KEY, WebUtil.UrlEncode(toptions));
+                friendFavoriteString = string.Concat(Globals.FAVORITE_FRIEND_PATH, Globals.ApplicationId, Globals.MESSAGE_QUERY_KEY, WebUtility.UrlEncode(toptions));
             }
             else
             {
                 string gt = Strina("");
 
-                friendFavoriteString = string.Concat(Globals.FAVORITE_FRIEND_PATH, Globals.ApplicationId, Globals.MESSAGE_QUERY_KEY, WebUtil.UrlEncode(gt));
+                friendFavoriteString = string.Concat(Globals.FAVORITE_FRIEND_PATH, Globals.ApplicationId, Globals.MESSAGE_QUERY_KEY, WebUtility.UrlEncode(gt));
             }
 
             bool? res2 = new WebDialogWindow(friendFavoriteString + Globals.RECIPIENT_QUERY_KEY + friendObj.FacebookId).ShowDialog();
