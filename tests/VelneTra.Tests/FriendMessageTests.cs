@@ -52,7 +52,7 @@ namespace VelneTra.Tests
             Assert.Equal("Tom Kale", friend.Name);
             Assert.True(friend.IsOnline);
             Assert.Null(FacebookFriend.GetFriendFromFriendString("nobody", true));
-            Assert.Equal("", RequestClient.GetInstance(false).Send(VelneTra.Utils.Constants.GET_SPYGLASS, new DialogOwner { { VelneTra.Utils.Constants.TYPE_USER_PROFILE_VALUE, "nobody" } }, null));
+            Assert.Equal("", RequestClient.GetInstance(false).Send(VelneTra.Utils.Constants.GET_PROFILE, new DialogOwner { { VelneTra.Utils.Constants.TYPE_USER_PROFILE_VALUE, "nobody" } }, null));
         }
 
         [Fact]

@@ -98,7 +98,7 @@ namespace VelneTra.Behaviours
                         _mouseIsDown = true; // initiate the drag-and-drop operation
                         try
                         {
-                            DragDropEffects de = DragDrop.DoDragDrop(
+                            DragDrop.DoDragDrop(
                                 hyperlink, dataObject, DragDropEffects.Copy | DragDropEffects.Move);
                         }
 

@@ -46,8 +46,8 @@ namespace VelneTra.Common
 
     public static class Globals
     {
-        public const string BROWSE_YEAR_SNIMAK = "velnetra:genre:local";
-        public const string BROWSE_STRIP_PUZZLE = "velnetra:genre:localall";
+        public const string BROWSE_LOCAL = "velnetra:genre:local";
+        public const string BROWSE_LOCAL_ALL = "velnetra:genre:localall";
         public const string EXPRESSION_KEY = "path";
         public const string COLLECTION_MISSING_MESSAGE = "CollectionMissingMessage";
         public const string COLLECTION_MISSING_CAPTION = "CollectionMissingCaption";

@@ -26,9 +26,9 @@ namespace VelneTra.Controllers
             {
                 string path = "";
 
-                if (cmd.StartsWith(Globals.BROWSE_YEAR_SNIMAK))
+                if (cmd.StartsWith(Globals.BROWSE_LOCAL))
                 {
-                    if (cmd == Globals.BROWSE_STRIP_PUZZLE)
+                    if (cmd == Globals.BROWSE_LOCAL_ALL)
                     {
                         path = GlobalRes.GetString(@"\UI\", null);
                     }
@@ -39,9 +39,9 @@ namespace VelneTra.Controllers
                 }
                 else
                 {
-                    var olduntag = new DialogOwner();
-                    olduntag[Globals.EXPRESSION_KEY] = cmd;
-                    path = GlobalRes.GetInstance(false).Expand("\\FavoritesSettings\\", olduntag, null);
+                    var pathArgs = new DialogOwner();
+                    pathArgs[Globals.EXPRESSION_KEY] = cmd;
+                    path = GlobalRes.GetInstance(false).Expand("\\FavoritesSettings\\", pathArgs, null);
                 }
 
                 if (path == "")
@@ -60,51 +60,51 @@ namespace VelneTra.Controllers
                         MessageBoxButton.YesNo,
                         MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {
-                    string[] yearNames = cmd.Split(':');
+                    string[] cmdParts = cmd.Split(':');
 
-                    var olduntag2 = new DialogOwner();
-                    olduntag2[Globals.FRIENDLY_PATH_KEY] = yearNames[2];
-                    olduntag2[Globals.COLLECTION_NAME_KEY] = path;
+                    var locationArgs = new DialogOwner();
+                    locationArgs[Globals.FRIENDLY_PATH_KEY] = cmdParts[2];
+                    locationArgs[Globals.COLLECTION_NAME_KEY] = path;
 
-                    string olduntag3 = GlobalRes.GetInstance(false).Expand(Globals.COLLECTION_LOCATION_TEMPLATE, olduntag2, null);
+                    string location = GlobalRes.GetInstance(false).Expand(Globals.COLLECTION_LOCATION_TEMPLATE, locationArgs, null);
 
-                    if (olduntag3 != null)
+                    if (location != null)
                     {
-                        TrackCollection snimak2 = null;
+                        TrackCollection collection = null;
 
-                        UserControl usv2 = null;
-                        foreach (var usv in dataSource.Pages)
+                        UserControl oldPage = null;
+                        foreach (var page in dataSource.Pages)
                         {
-                            if (usv.Tag != null)
+                            if (page.Tag != null)
                             {
-                                if (usv.Tag.ToString() == cmd)
+                                if (page.Tag.ToString() == cmd)
                                 {
-                                    snimak2 = (usv.DataContext as TrackCollectionDataItem).TrackCollection;
-                                    snimak2.ReadOldSnimakFromFile();
+                                    collection = (page.DataContext as TrackCollectionDataItem).TrackCollection;
+                                    collection.ReadOldTracksFromFile();
 
-                                    usv2 = usv;
-                                    usv.Tag = null;
+                                    oldPage = page;
+                                    page.Tag = null;
                                     break;
                                 }
                             }
                         }
 
-                        if (usv2 != null)
+                        if (oldPage != null)
                         {
-                            bool removed = dataSource.Pages.Remove(usv2);
+                            dataSource.Pages.Remove(oldPage);
                         }
 
-                        if (snimak2 == null)
+                        if (collection == null)
                         {
-                            snimak2 = new TrackCollection(TrackCollectionType.GenreList, olduntag3, path, true);
+                            collection = new TrackCollection(TrackCollectionType.GenreList, location, path, true);
 
-                            snimak2.CheckForNewFiles = true;
-                            snimak2.CacheRefresh = true;
-                            snimak2.ReadFromFile = true;
+                            collection.CheckForNewFiles = true;
+                            collection.CacheRefresh = true;
+                            collection.ReadFromFile = true;
                         }
                         else
                         {
-                            snimak2.CheckForNewFiles = snimak2.CacheRefresh = snimak2.ReadFromFile = true;
+                            collection.CheckForNewFiles = collection.CacheRefresh = collection.ReadFromFile = true;
                         }
 
                         var dataItem = new TrackCollectionDataItem(
@@ -112,14 +112,14 @@ namespace VelneTra.Controllers
                             path,
                             Globals.COLLECTION_ICON_KEY,
                             Globals.COLLECTION_GROUP_KEY,
-                            snimak2,
+                            collection,
                             false);
 
                         dataSource.LeftPanelItems.AddItem(dataItem, true);
 
                         var dataView = CollectionViewSource.GetDefaultView(dataSource.LeftPanelItems) as ListCollectionView;
-                        bool ignore = dataView.MoveCurrentTo(null);
-                        bool ignore2 = dataView.MoveCurrentTo(dataItem);
+                        dataView.MoveCurrentTo(null);
+                        dataView.MoveCurrentTo(dataItem);
                     }
 
                     CommandTogglePanelButton();
@@ -150,14 +150,14 @@ namespace VelneTra.Controllers
             if (d.Sender is string)
             {
                 favoriteString = (string)d.Sender;
-                var foptions = new DialogOwner();
-                foptions[Globals.EXPRESSION_KEY] = favoriteString;
-                friendlyString = GlobalRes.GetInstance(false).Expand("\\FavoritesSettings\\", foptions, null);
+                var favoriteArgs = new DialogOwner();
+                favoriteArgs[Globals.EXPRESSION_KEY] = favoriteString;
+                friendlyString = GlobalRes.GetInstance(false).Expand("\\FavoritesSettings\\", favoriteArgs, null);
             }
 
             if (d.Param is Message)
             {
-                bool? res3 = new MessageWindow(Globals.REMOVE_MESSAGE, ((Message)d.Param).MessageID, ((Message)d.Param).MessageType, favoriteString, friendlyString).ShowDialog();
+                new MessageWindow(Globals.REMOVE_MESSAGE, ((Message)d.Param).MessageID, ((Message)d.Param).MessageType, favoriteString, friendlyString).ShowDialog();
 
                 return;
             }
@@ -185,25 +185,21 @@ namespace VelneTra.Controllers
             if (friendObj.Id.StartsWith("0"))
             {
                 var window = new MessageWindow(Globals.REMOVE_MESSAGE, friendObj.UserId, friendObj.Name, favoriteString, friendlyString);
-                bool? res4 = window.ShowDialog();
-                if (res4 == true)
+                if (window.ShowDialog() == true)
                     BackgroundThread.Run(0, () => new DialogClosure { Owner = window.Request }.ShowDialog(null));
                 return;
             }
 
             if (d.Sender is string)
             {
-                string toptions = Strina(d.Sender.ToString());
-                friendFavoriteString = string.Concat(Globals.FAVORITE_FRIEND_PATH, Globals.ApplicationId, Globals.MESSAGE_QUERY_KEY, WebUtility.UrlEncode(toptions));
+                friendFavoriteString = string.Concat(Globals.FAVORITE_FRIEND_PATH, Globals.ApplicationId, Globals.MESSAGE_QUERY_KEY, WebUtility.UrlEncode(SingleLine(d.Sender.ToString())));
             }
             else
             {
-                string gt = Strina("");
-
-                friendFavoriteString = string.Concat(Globals.FAVORITE_FRIEND_PATH, Globals.ApplicationId, Globals.MESSAGE_QUERY_KEY, WebUtility.UrlEncode(gt));
+                friendFavoriteString = string.Concat(Globals.FAVORITE_FRIEND_PATH, Globals.ApplicationId, Globals.MESSAGE_QUERY_KEY, WebUtility.UrlEncode(SingleLine("")));
             }
 
-            bool? res2 = new WebDialogWindow(friendFavoriteString + Globals.RECIPIENT_QUERY_KEY + friendObj.FacebookId).ShowDialog();
+            new WebDialogWindow(friendFavoriteString + Globals.RECIPIENT_QUERY_KEY + friendObj.FacebookId).ShowDialog();
         }
 
         private void HandleFriendMenuClick(CommandSink.CommandData d)

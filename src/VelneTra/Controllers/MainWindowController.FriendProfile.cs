@@ -55,7 +55,6 @@ namespace VelneTra.Controllers
                 }
 
                 FacebookFriend facebookFriend = UserSession.Current.Friends.FirstOrDefault(delegate(FacebookFriend fdt) { return fdt.LastFMUserName == lastFMUserName; });
-                FacebookFriend facebookFriend2 = UserSession.Current.Friends.FirstOrDefault(delegate(FacebookFriend fdt) { return fdt.TwitterUserName == lastFMUserName; });
                 if (UserSession.Current.Friends.FirstOrDefault(delegate(FacebookFriend fdt) { return fdt.Url == lastFMUserName; }) != null)
                 {
                     if (IsFacebookProfileUrl(lastFMUserName))
@@ -70,9 +69,7 @@ namespace VelneTra.Controllers
                     DialogOwner vc = new DialogOwner();
                     vc.Add(Constants.TYPE_USER_PROFILE_VALUE, profileUserName);
 
-                    string response = RequestClient.GetInstance(false).Send(Constants.GET_SPYGLASS, vc, null);
-
-                    bool isFriend = UserSession.Current.Friends.Contains(facebookFriend2);
+                    RequestClient.GetInstance(false).Send(Constants.GET_PROFILE, vc, null);
 
                     StartBackgroundWork();
 
@@ -114,7 +111,7 @@ namespace VelneTra.Controllers
                         vc.Add(Constants.FACEBOOK_USER_ID, facebookUserName);
                         vc.Add(Constants.STATUS, twitterUserName);
 
-                        string response = RequestClient.GetInstance(false).Send(Constants.GET_SPYGLASS, vc, null);
+                        RequestClient.GetInstance(false).Send(Constants.GET_PROFILE, vc, null);
                         if (!UserSession.Current.Friends.Contains(facebookFriend))
                         {
                             UserSession.Current.Friends.Add(facebookFriend);

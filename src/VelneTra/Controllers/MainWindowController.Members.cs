@@ -113,7 +113,7 @@ namespace VelneTra.Controllers
             return url.StartsWith(ResourceStrings.Lookup(7139) + "friend:");
         }
 
-        private static string Strina(string s)
+        private static string SingleLine(string s)
         {
             return s.Trim().Replace("\r", "").Replace("\n", " ");
         }

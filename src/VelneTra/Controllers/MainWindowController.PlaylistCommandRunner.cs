@@ -294,7 +294,7 @@ namespace VelneTra.Controllers
                                 pp = RequestClient.GetInstance(false).Send(ResourceStrings.Lookup(59305), ht, null);
                             }
                             TrackCollection tc = new TrackCollection(TrackCollectionType.GenreList, bits[2], "", true);
-                            tc.setAllowAllowMetaData(true);
+                            tc.SetAllowMetaData(true);
 
                             TrackCollectionDataItem item = new TrackCollectionDataItem(ResourceStrings.Lookup(3162), pp, ResourceStrings.Lookup(3959), null, tc, false);
                             item.Page.Tag = Label;

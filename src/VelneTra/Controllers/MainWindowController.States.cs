@@ -39,7 +39,7 @@ namespace VelneTra.Controllers
                 {
                     DialogOwner request = new DialogOwner();
                     request[ResourceStrings.Lookup(18846)] = Tracks.GetTrackCollectionIdentity();
-                    string response = RequestClient.GetInstance(false).Send(ResourceStrings.Lookup(63964), request, null);
+                    RequestClient.GetInstance(false).Send(ResourceStrings.Lookup(63964), request, null);
                 }
                 catch
                 {

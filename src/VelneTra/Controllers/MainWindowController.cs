@@ -59,7 +59,7 @@ namespace VelneTra.Controllers
             {
                 try
                 {
-                    RequestClient client = RequestClient.GetInstance( false );
+                    RequestClient.GetInstance( false );
                 }
                 catch( Exception )
                 {
@@ -120,8 +120,7 @@ namespace VelneTra.Controllers
             {
                 dataSource.Log( ResourceStrings.Lookup( 62329 ) );
 
-                var loginDialog = new LoginDialog( bShowLogin, sLoginMessage, false ).ShowDialog();
-                if ( loginDialog == true )
+                if ( new LoginDialog( bShowLogin, sLoginMessage, false ).ShowDialog() == true )
                 {
                     dataSource.Log( ResourceStrings.Lookup( 62370 ) );
                     dataSource.Shutdown();

@@ -53,7 +53,7 @@ namespace VelneTra.Model
             return Name;
         }
 
-        public void setAllowAllowMetaData(bool value)
+        public void SetAllowMetaData(bool value)
         {
             allowMetaData = value;
         }
@@ -63,7 +63,7 @@ namespace VelneTra.Model
             return !inFolder && (CacheRefresh || !LoadTried || Tracks.Count == 0);
         }
 
-        public void ReadOldSnimakFromFile()
+        public void ReadOldTracksFromFile()
         {
             if (inFolder)
                 Replace(ReadFolder());

@@ -5,7 +5,7 @@ namespace VelneTra.Utils
     public static class Constants
     {
         public const string TYPE_USER_PROFILE_VALUE = "user";
-        public const string GET_SPYGLASS = "profile";
+        public const string GET_PROFILE = "profile";
         public const string FACEBOOK_USER_ID = "facebook_id";
         public const string STATUS = "status";
     }

@@ -36,7 +36,7 @@ namespace VelneTra.DefaultSkin.Views
             {
                 // update to load up friend lists;
                 UserSession.Current.GetFriends(false);
-            } catch (Exception e2)
+            } catch
             {}
         }
 
@@ -90,8 +90,8 @@ namespace VelneTra.DefaultSkin.Views
                     {
                         if (lt.Items.Count > 0)
                         {
-                            tct = (object)lt.Items[0] as TrackCollectionDataItem;
-                            targetUri = String.Format("{0}", tct.Id.ToString());
+                            tct = lt.Items[0] as TrackCollectionDataItem;
+                            targetUri = tct.Id.ToString();
                         }
                     }
                 }
@@ -138,7 +138,7 @@ namespace VelneTra.DefaultSkin.Views
                                            DialogOwner args = new DialogOwner();
                                            args.Add("uri", addPerson.uri);
                                            args.Add("fbURL", addPerson.fbURL);
-                                           string stringData = RequestClient.GetInstance(false).Send(URLs.Default.FacebookFriendSearchURL, args, null);
+                                           RequestClient.GetInstance(false).Send(URLs.Default.FacebookFriendSearchURL, args, null);
                                        }
                                        catch { }
                                    });
@@ -162,7 +162,7 @@ namespace VelneTra.DefaultSkin.Views
                                    {
                                        DialogOwner args2 = new DialogOwner();
                                        args2.Add("status", sb.ToString());
-                                       string stringData = RequestClient.GetInstance(false).Send(URLs.Default.FacebookFeedSaveStatusURL, args2, null);
+                                       RequestClient.GetInstance(false).Send(URLs.Default.FacebookFeedSaveStatusURL, args2, null);
                                        if (refresh)
                                        {
                                            UserSession.Current.GetFriends(false);
