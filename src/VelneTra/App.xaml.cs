@@ -38,7 +38,7 @@ namespace VelneTra
                 return;
             }
             UserDataContext data = UserDataContext.Instance;
-            foreach (IEnumerable list in new IEnumerable[] { data.StatusMessages, data.HomePageItems, data.MainTracks, data.CurrentUser.Friends, Setting.Instance().FacebookRejectList, MessageCenter.Instance.Messages })
+            foreach (IEnumerable list in new IEnumerable[] { data.StatusMessages, data.HomePageItems, data.MainTracks, data.CurrentUser.Friends, Setting.Instance().FacebookFriendList, MessageCenter.Instance.Messages })
                 BindingOperations.EnableCollectionSynchronization(list, list);
             RuntimeHelpers.RunClassConstructor(typeof(HyperlinkDrag).TypeHandle);
             SkinManager.Initialize();

@@ -92,16 +92,16 @@ namespace VelneTra.Tests
             string music = Directory.CreateDirectory(Path.Combine(Folder, "music")).FullName;
             File.WriteAllText(Path.Combine(music, "song.mp3"), "x");
             Track song = new Track { Id = "s", Uri = new Uri(Path.Combine(music, "song.mp3")) };
-            Track[] jazz = RequestClient.Records(RequestClient.GetInstance(false).Send("search", new DialogOwner { { "q", "Late Set" } }, null)).Select(Track.Parse).ToArray();
+            Track[] jazz = RequestClient.Records(RequestClient.GetInstance(false).Send("search", new RequestFields { { "q", "Late Set" } }, null)).Select(Track.Parse).ToArray();
             TrackCollectionDataItem playlist = new TrackCollectionDataItem("genre", "List", null, null, new TrackCollection(TrackCollectionType.FolderList, Path.Combine(Folder, "list"), "", true), false);
-            playlist.PostCurrentCommand(new DragPayload<Track>(null, new System.Collections.Generic.List<Track> { song, song, jazz[0] }), null);
-            playlist.PostCurrentCommand(new DragPayload<Track>(null, new System.Collections.Generic.List<Track> { song, jazz[1] }), null);
+            playlist.Drop(new DragPayload<Track>(null, new System.Collections.Generic.List<Track> { song, song, jazz[0] }), null);
+            playlist.Drop(new DragPayload<Track>(null, new System.Collections.Generic.List<Track> { song, jazz[1] }), null);
             Assert.Equal(3, playlist.TrackCollection.Count());
             Assert.True(File.Exists(Path.Combine(Folder, "list", "song.mp3")));
             TrackCollection reloaded = new TrackCollection(TrackCollectionType.FolderList, Path.Combine(Folder, "list"), "", true);
             Assert.Equal(new[] { "15", "16", Path.Combine(Folder, "list", "song.mp3") }, reloaded.Select(t => t.GetTrackIdentity()));
             Assert.Equal("Blue Hour", reloaded.First().Title);
-            playlist.PostCurrentCommand(new DragPayload<Track>(null, new System.Collections.Generic.List<Track> { new Track { Id = "../7", Uri = jazz[0].Uri } }), null);
+            playlist.Drop(new DragPayload<Track>(null, new System.Collections.Generic.List<Track> { new Track { Id = "../7", Uri = jazz[0].Uri } }), null);
             Assert.Contains("../7", new TrackCollection(TrackCollectionType.FolderList, Path.Combine(Folder, "list"), "", true).Select(t => t.GetTrackIdentity()));
         }
 
@@ -109,9 +109,9 @@ namespace VelneTra.Tests
         public void AddedCollectionIsNamedByTheService()
         {
             GlobalRes res = GlobalRes.GetInstance(false);
-            Assert.Equal("Rock", res.Expand(@"\FavoritesSettings\", new DialogOwner { { Globals.EXPRESSION_KEY, "velnetra:genre:rock" } }, null));
-            Assert.Equal("", res.Expand(@"\FavoritesSettings\", new DialogOwner { { Globals.EXPRESSION_KEY, "rock" } }, null));
-            Assert.Equal("", res.Expand(@"\FavoritesSettings\", new DialogOwner { { Globals.EXPRESSION_KEY, "velnetra:genre:nosuch" } }, null));
+            Assert.Equal("Rock", res.Expand(@"\FavoritesSettings\", new RequestFields { { Globals.EXPRESSION_KEY, "velnetra:genre:rock" } }, null));
+            Assert.Equal("", res.Expand(@"\FavoritesSettings\", new RequestFields { { Globals.EXPRESSION_KEY, "rock" } }, null));
+            Assert.Equal("", res.Expand(@"\FavoritesSettings\", new RequestFields { { Globals.EXPRESSION_KEY, "velnetra:genre:nosuch" } }, null));
         }
     }
 }

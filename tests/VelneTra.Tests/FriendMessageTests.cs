@@ -14,7 +14,7 @@ namespace VelneTra.Tests
         {
             UserSession.Current.GetFriends(false);
             Assert.Equal(new[] { "velnetra:user:2", "velnetra:user:4", "velnetra:user:21" }, UserSession.Current.Friends.Select(f => f.uri));
-            Assert.Equal(UserSession.Current.Friends, Setting.Instance().FacebookRejectList);
+            Assert.Equal(UserSession.Current.Friends, Setting.Instance().FacebookFriendList);
         }
 
         [Fact]
@@ -23,19 +23,19 @@ namespace VelneTra.Tests
             FacebookFriend tom = FacebookFriend.FromCustomURL("http://facebook.com/100003", true);
             Assert.StartsWith("0", tom.Id);
             RequestClient client = RequestClient.GetInstance(false);
-            client.Send(URLs.Default.FacebookFriendSearchURL, new DialogOwner { { "uri", tom.uri }, { "fbURL", tom.fbURL } }, null);
-            client.Send(URLs.Default.FacebookFeedSaveStatusURL, new DialogOwner { { "status", "3,21,4,2" } }, null);
+            client.Send(URLs.Default.FacebookFriendSearchURL, new RequestFields { { "uri", tom.uri }, { "fbURL", tom.fbURL } }, null);
+            client.Send(URLs.Default.FacebookFeedSaveStatusURL, new RequestFields { { "status", "3,21,4,2" } }, null);
             UserSession.Current.GetFriends(false);
-            Assert.Equal(new[] { "Tom Kale", "Max Vogt", "Lena Roth", "Anna Berg" }, Setting.Instance().FacebookRejectList.Select(f => f.Name));
+            Assert.Equal(new[] { "Tom Kale", "Max Vogt", "Lena Roth", "Anna Berg" }, Setting.Instance().FacebookFriendList.Select(f => f.Name));
         }
 
         [Fact]
         public void MessageSentToFriendReachesTheirInboxWithItsLink()
         {
-            Type closure = typeof(MainWindowController).GetNestedType("DialogClosure", BindingFlags.NonPublic);
+            Type closure = typeof(MainWindowController).GetNestedType("SendMessageClosure", BindingFlags.NonPublic);
             object message = Activator.CreateInstance(closure);
-            closure.GetField("Owner").SetValue(message, new DialogOwner { { "to", "100002" }, { "title", "Listen" }, { "body", "velnetra:item:15" }, { "link", "velnetra:item:15" } });
-            closure.GetMethod("ShowDialog").Invoke(message, new object[] { null });
+            closure.GetField("Fields").SetValue(message, new RequestFields { { "to", "100002" }, { "title", "Listen" }, { "body", "velnetra:item:15" }, { "link", "velnetra:item:15" } });
+            closure.GetMethod("Send").Invoke(message, new object[] { null });
             UserSession.Current = new UserSession { Login = "anna", Credentials = "anna" };
             RequestClient.GetInstance(true);
             MessageCenter anna = new MessageCenter();
@@ -52,7 +52,7 @@ namespace VelneTra.Tests
             Assert.Equal("Tom Kale", friend.Name);
             Assert.True(friend.IsOnline);
             Assert.Null(FacebookFriend.GetFriendFromFriendString("nobody", true));
-            Assert.Equal("", RequestClient.GetInstance(false).Send(VelneTra.Utils.Constants.GET_PROFILE, new DialogOwner { { VelneTra.Utils.Constants.TYPE_USER_PROFILE_VALUE, "nobody" } }, null));
+            Assert.Equal("", RequestClient.GetInstance(false).Send(VelneTra.Utils.Constants.GET_PROFILE, new RequestFields { { VelneTra.Utils.Constants.TYPE_USER_PROFILE_VALUE, "nobody" } }, null));
         }
 
         [Fact]

@@ -50,10 +50,10 @@ namespace VelneTra.Tests
         [Fact]
         public void OnlyTheRefusedSessionIsDropped()
         {
-            Assert.Throws<WebException>(() => RequestClient.GetInstance(false).Send("messages", new DialogOwner { { "session", "old" } }, null));
+            Assert.Throws<WebException>(() => RequestClient.GetInstance(false).Send("messages", new RequestFields { { "session", "old" } }, null));
             Assert.NotNull(UserSession.Current.Session);
             StartService(System.IO.Path.Combine(AppContext.BaseDirectory, "data"));
-            Assert.Throws<WebException>(() => RequestClient.GetInstance(false).Send("messages", new DialogOwner(), null));
+            Assert.Throws<WebException>(() => RequestClient.GetInstance(false).Send("messages", new RequestFields(), null));
             Assert.Equal(464, RequestClient.LastStatus);
             Assert.Null(UserSession.Current.Session);
         }
@@ -76,7 +76,7 @@ namespace VelneTra.Tests
             int reconnected = 0;
             RequestClient.Reconnected += () => reconnected++;
             UserSession.Current.IsOnline = false;
-            RequestClient.GetInstance(false).Send("messages", new DialogOwner(), null);
+            RequestClient.GetInstance(false).Send("messages", new RequestFields(), null);
             Assert.True(UserSession.Current.IsOnline);
             Assert.Equal(1, reconnected);
         }

@@ -18,7 +18,7 @@ namespace VelneTra.Tests
         [Fact]
         public void LabelSplitsIntoCommandAndArguments()
         {
-            string label = CommandTarget<StringCommandTarget>.Mutate(" velnetra%3Agenre%3Arock&history=true ");
+            string label = CommandLabel.Normalize(" velnetra%3Agenre%3Arock&history=true ");
             Assert.StartsWith(ResourceStrings.Lookup(7139), label);
             Assert.EndsWith(ResourceStrings.Lookup(64020), label);
             label = label.Substring(0, label.Length - ResourceStrings.Lookup(13957).Length);
@@ -47,8 +47,8 @@ namespace VelneTra.Tests
                 Globals.REMOVE_MESSAGE, "RefreshFriendlist", "Favourites", @"\UI\", @"\SnimakFromLog\AllPrices\" })
                 Assert.NotEqual("", GlobalRes.GetString(key, null));
             GlobalRes res = GlobalRes.GetInstance(false);
-            Assert.Equal("rock", res.Expand(Globals.COLLECTION_LOCATION_TEMPLATE, new DialogOwner { { Globals.FRIENDLY_PATH_KEY, "rock" }, { Globals.COLLECTION_NAME_KEY, "Rock" } }, null));
-            Assert.Equal("", res.Expand(Globals.COLLECTION_LOCATION_TEMPLATE, new DialogOwner(), null));
+            Assert.Equal("rock", res.Expand(Globals.COLLECTION_LOCATION_TEMPLATE, new RequestFields { { Globals.FRIENDLY_PATH_KEY, "rock" }, { Globals.COLLECTION_NAME_KEY, "Rock" } }, null));
+            Assert.Equal("", res.Expand(Globals.COLLECTION_LOCATION_TEMPLATE, new RequestFields(), null));
         }
 
         [Fact]
@@ -62,9 +62,9 @@ namespace VelneTra.Tests
             object Call(string name, params object[] args) => typeof(MainWindowController).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(controller, args);
 
             Assert.False((bool)Call("CanNavigateBack"));
-            Call("GoBack", "Back", show, "velnetra:genre:rock");
+            Call("AddToHistory", "Back", show, "velnetra:genre:rock");
             Assert.False((bool)Call("CanNavigateBack"));
-            Call("GoBack", "Back", show, "velnetra:genre:jazz");
+            Call("AddToHistory", "Back", show, "velnetra:genre:jazz");
             Assert.True((bool)Call("CanNavigateBack"));
             Assert.False((bool)Call("CanNavigateForward"));
             Call("NavigateBack");

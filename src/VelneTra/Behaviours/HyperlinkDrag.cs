@@ -39,7 +39,7 @@ namespace VelneTra.Behaviours
             target.SetValue(IsDraggableProperty, value);
         }
 
-        private static bool _mouseIsDown = false;
+        private static bool _isDragging = false;
         static HyperlinkDrag()
         {
             // moved mouse
@@ -71,7 +71,7 @@ namespace VelneTra.Behaviours
         /// </summary>
         public static void OnMouseMoved(object sender, MouseEventArgs e)
         {
-            if (_mouseIsDown == true)
+            if (_isDragging == true)
                 return; // a drag is already in progress
 
             Hyperlink hyperlink = sender as Hyperlink;
@@ -95,7 +95,7 @@ namespace VelneTra.Behaviours
                         DataObject dataObject = new DataObject(format,
                             new DragPayload<string>(hyperlink, files));
 
-                        _mouseIsDown = true; // initiate the drag-and-drop operation
+                        _isDragging = true; // initiate the drag-and-drop operation
                         try
                         {
                             DragDrop.DoDragDrop(
@@ -107,7 +107,7 @@ namespace VelneTra.Behaviours
                         }
                         _startPoint.X = double.NaN;
                         _startPoint.Y = double.NaN;
-                        _mouseIsDown = false;
+                        _isDragging = false;
                     }
                 }
             }

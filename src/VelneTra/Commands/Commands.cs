@@ -34,24 +34,20 @@ namespace VelneTra.Commands
         }
     }
 
-    public sealed class StringCommandTarget
-    {
-    }
-
     /// <summary>
-    /// Normalises a command label of type <typeparamref name="T"/> before it is run.
+    /// Normalises a command label before it is run.
     /// </summary>
-    public static class CommandTarget<T>
+    public static class CommandLabel
     {
-        public static string Mutate(string value)
+        public static string Normalize(string value)
         {
             return Uri.UnescapeDataString(value.Trim());
         }
     }
 
-    public static class MainWindowCommandTarget
+    public static class ProcessLauncher
     {
-        public static object WrapOutput(string url, object arguments, bool waitForExit, bool useShellExecute)
+        public static object Start(string url, object arguments, bool waitForExit, bool useShellExecute)
         {
             Process process = Process.Start(new ProcessStartInfo(url) { UseShellExecute = useShellExecute, Arguments = arguments as string ?? "" });
             if (waitForExit) process?.WaitForExit();

@@ -31,7 +31,7 @@ namespace VelneTra.Common
             return args == null ? text : string.Format(text, args);
         }
 
-        public string Expand(string key, DialogOwner args, object fallback)
+        public string Expand(string key, RequestFields args, object fallback)
         {
             string text = texts.TryGetValue(key, out string value) ? value : key;
             // A text that names a service method, such as {collection/name}, is the service's answer to the arguments.

@@ -52,13 +52,13 @@ namespace VelneTra.Controllers
             }
         }
 
-        private sealed class DialogClosure
+        private sealed class SendMessageClosure
         {
-            public DialogOwner Owner;
+            public RequestFields Fields;
 
-            public void ShowDialog(object state)
+            public void Send(object state)
             {
-                RequestClient.GetInstance(false).Send(ResourceStrings.Lookup(64350), Owner, null);
+                RequestClient.GetInstance(false).Send(ResourceStrings.Lookup(64350), Fields, null);
             }
         }
 
@@ -68,17 +68,17 @@ namespace VelneTra.Controllers
             public object ListSource;
             public MainWindowController Controller;
             public CommandData Command;
-            private static Action refreshAction;
+            private static Action busyAction;
 
             public void LoadTracks(object state)
             {
                 ListSelectionClosure selection = new ListSelectionClosure();
                 selection.Parent = this;
-                if (refreshAction == null)
+                if (busyAction == null)
                 {
-                    refreshAction = new Action(ClearBusyState);
+                    busyAction = new Action(SetBusyState);
                 }
-                Controller.InvokeOnUiThread(refreshAction);
+                Controller.InvokeOnUiThread(busyAction);
                 selection.Tracks = new List<Track>();
                 selection.Link = null;
                 selection.Header = null;
@@ -114,7 +114,7 @@ namespace VelneTra.Controllers
                 Controller.InvokeOnUiThread(new Action(selection.CollectTracks));
             }
 
-            private static void ClearBusyState()
+            private static void SetBusyState()
             {
                 Mouse.OverrideCursor = Cursors.Wait;
             }
@@ -205,7 +205,7 @@ namespace VelneTra.Controllers
                         }
                         if (target != null)
                         {
-                            target.PostCurrentCommand(new DragPayload<Track>(Parent.ListSource, Tracks), null);
+                            target.Drop(new DragPayload<Track>(Parent.ListSource, Tracks), null);
                         }
                     }
                     Mouse.OverrideCursor = null;

@@ -39,7 +39,7 @@ namespace VelneTra.Controllers
                 }
                 else
                 {
-                    var pathArgs = new DialogOwner();
+                    var pathArgs = new RequestFields();
                     pathArgs[Globals.EXPRESSION_KEY] = cmd;
                     path = GlobalRes.GetInstance(false).Expand("\\FavoritesSettings\\", pathArgs, null);
                 }
@@ -62,7 +62,7 @@ namespace VelneTra.Controllers
                 {
                     string[] cmdParts = cmd.Split(':');
 
-                    var locationArgs = new DialogOwner();
+                    var locationArgs = new RequestFields();
                     locationArgs[Globals.FRIENDLY_PATH_KEY] = cmdParts[2];
                     locationArgs[Globals.COLLECTION_NAME_KEY] = path;
 
@@ -150,7 +150,7 @@ namespace VelneTra.Controllers
             if (d.Sender is string)
             {
                 favoriteString = (string)d.Sender;
-                var favoriteArgs = new DialogOwner();
+                var favoriteArgs = new RequestFields();
                 favoriteArgs[Globals.EXPRESSION_KEY] = favoriteString;
                 friendlyString = GlobalRes.GetInstance(false).Expand("\\FavoritesSettings\\", favoriteArgs, null);
             }
@@ -186,7 +186,7 @@ namespace VelneTra.Controllers
             {
                 var window = new MessageWindow(Globals.REMOVE_MESSAGE, friendObj.UserId, friendObj.Name, favoriteString, friendlyString);
                 if (window.ShowDialog() == true)
-                    BackgroundThread.Run(0, () => new DialogClosure { Owner = window.Request }.ShowDialog(null));
+                    BackgroundThread.Run(0, () => new SendMessageClosure { Fields = window.Request }.Send(null));
                 return;
             }
 

@@ -90,7 +90,7 @@ namespace VelneTra.Controllers
 
         private bool CanAddPlaylist(CommandData d) => RetrieveStringCommand(d) != null;
         private bool CanAddFavourites(CommandData d) => SelectedTracks().Count > 0;
-        private void OnAddFavourites(CommandData d) => dataSource.Favourites.PostCurrentCommand(new DragPayload<Track>(d.Source, SelectedTracks()), null);
+        private void OnAddFavourites(CommandData d) => dataSource.Favourites.Drop(new DragPayload<Track>(d.Source, SelectedTracks()), null);
         private bool CanAddToPlaylist(CommandData d) => SelectedTracks().Count > 0 || FindHyperlink((d.Param as MenuItem)?.DataContext) != null;
         private void OnAddToPlaylist(CommandData d)
         {
@@ -102,11 +102,11 @@ namespace VelneTra.Controllers
         private void OnMoreLikeThis(CommandData d)
         {
             Track track = SelectedTracks()[0];
-            ShowTracks("Like " + track.Title, "similar", new DialogOwner { { "track", track.Id } });
+            ShowTracks("Like " + track.Title, "similar", new RequestFields { { "track", track.Id } });
         }
 
         private bool CanRandomAlbum(CommandData d) => Online;
-        private void OnRandomAlbum(CommandData d) => ShowTracks("Random album", "album/random", new DialogOwner());
+        private void OnRandomAlbum(CommandData d) => ShowTracks("Random album", "album/random", new RequestFields());
 
         #endregion
 
@@ -131,8 +131,8 @@ namespace VelneTra.Controllers
             string label = RetrieveStringCommand(d);
             if ((d.Source as FrameworkElement)?.DataContext is FacebookFriend friend)
             {
-                DialogClosure message = new DialogClosure { Owner = new DialogOwner { { "to", friend.UserId }, { "title", label }, { "body", label }, { "link", label } } };
-                BackgroundThread.Run(0, () => message.ShowDialog(null));
+                SendMessageClosure message = new SendMessageClosure { Fields = new RequestFields { { "to", friend.UserId }, { "title", label }, { "body", label }, { "link", label } } };
+                BackgroundThread.Run(0, () => message.Send(null));
             }
             else
                 SendMusicMessage(label + ResourceStrings.Lookup(64020), true);
@@ -166,7 +166,7 @@ namespace VelneTra.Controllers
         {
             try
             {
-                RequestClient.GetInstance(false).Send("logout", new DialogOwner(), null);
+                RequestClient.GetInstance(false).Send("logout", new RequestFields(), null);
             }
             catch (Exception e)
             {
@@ -174,8 +174,8 @@ namespace VelneTra.Controllers
             }
             dataSource.SetSession(null);
             dataSource.CurrentUser = null;
-            lock (Setting.Instance().FacebookRejectList)
-                Setting.Instance().FacebookRejectList.Clear();
+            lock (Setting.Instance().FacebookFriendList)
+                Setting.Instance().FacebookFriendList.Clear();
             lock (MessageCenter.Instance.Messages)
                 MessageCenter.Instance.Messages.Clear();
             Setting.Instance().Set("Password", null);
@@ -203,9 +203,9 @@ namespace VelneTra.Controllers
 
         #region Navigation
 
-        private bool ControlPressed() => mMainWindow.IsLoaded;
+        private bool WindowLoaded() => mMainWindow.IsLoaded;
 
-        private void GoBack(string title, CommandEventHandler callback, string label)
+        private void AddToHistory(string title, CommandEventHandler callback, string label)
         {
             CommandEventHandler entry = (s, p) => callback(s, p);
             History(title).Add(entry);
@@ -279,7 +279,7 @@ namespace VelneTra.Controllers
 
         private void OpenItemById(string id)
         {
-            ShowTracks(id, "item", new DialogOwner { { "id", id } });
+            ShowTracks(id, "item", new RequestFields { { "id", id } });
         }
 
         private void ProcessCommand(string label, bool addToPanel)
@@ -292,7 +292,7 @@ namespace VelneTra.Controllers
             SelectCollection(item);
         }
 
-        private void SearchFor(string text) => ShowTracks(text, "search", new DialogOwner { { "q", text } });
+        private void SearchFor(string text) => ShowTracks(text, "search", new RequestFields { { "q", text } });
         private void ShowHelpPages() => new WebPageWindow(System.Configuration.ConfigurationManager.AppSettings["HelpUrl"]).ShowDialog();
         private void ShowServiceInformation() => MessageBox.Show(serviceInformation.Replace('|', '\t'), "VelneTra services");
         private void ShowAbout() => MessageBox.Show("VelneTra " + typeof(App).Assembly.GetName().Version, "About VelneTra");

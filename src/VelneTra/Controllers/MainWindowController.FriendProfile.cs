@@ -66,7 +66,7 @@ namespace VelneTra.Controllers
                         profileUserName = lastFMUserName.Substring(14);
                     }
 
-                    DialogOwner vc = new DialogOwner();
+                    RequestFields vc = new RequestFields();
                     vc.Add(Constants.TYPE_USER_PROFILE_VALUE, profileUserName);
 
                     RequestClient.GetInstance(false).Send(Constants.GET_PROFILE, vc, null);
@@ -107,7 +107,7 @@ namespace VelneTra.Controllers
 
                     if (facebookFriend.Id != UserSession.Current.Id)
                     {
-                        DialogOwner vc = new DialogOwner();
+                        RequestFields vc = new RequestFields();
                         vc.Add(Constants.FACEBOOK_USER_ID, facebookUserName);
                         vc.Add(Constants.STATUS, twitterUserName);
 

@@ -126,12 +126,12 @@ namespace VelneTra.Controllers
                 return;
             }
             List<FacebookFriend> loading = null;
-            InvokeOnUiThread(() => loading = Setting.Instance().FacebookRejectList.Where(f => f.Status == FacebookFriend.LoadingStatus).ToList());
+            InvokeOnUiThread(() => loading = Setting.Instance().FacebookFriendList.Where(f => f.Status == FacebookFriend.LoadingStatus).ToList());
             foreach (FacebookFriend friend in loading)
             {
                 try
                 {
-                    ShowTracks(friend.Name, RequestClient.Records(RequestClient.GetInstance(false).Send("item", new DialogOwner { { "id", friend.Id } }, null)).Select(Track.Parse));
+                    ShowTracks(friend.Name, RequestClient.Records(RequestClient.GetInstance(false).Send("item", new RequestFields { { "id", friend.Id } }, null)).Select(Track.Parse));
                 }
                 finally
                 {
@@ -147,7 +147,7 @@ namespace VelneTra.Controllers
             InvokeOnUiThread(() => dataSource.SelectedPage = new TrackCollectionDataItem("Results", title, ResourceStrings.Lookup(3932), null, tc, false).Page);
         }
 
-        private void ShowTracks(string title, string method, DialogOwner args)
+        private void ShowTracks(string title, string method, RequestFields args)
         {
             BackgroundThread.Run(0, () => ShowTracks(title, RequestClient.Records(RequestClient.GetInstance(false).Send(method, args, null)).Select(Track.Parse)));
         }
@@ -207,14 +207,14 @@ namespace VelneTra.Controllers
 
         private void GetGeneralServicesInfo()
         {
-            serviceInformation = RequestClient.GetInstance(false).Send("services", new DialogOwner(), null);
+            serviceInformation = RequestClient.GetInstance(false).Send("services", new RequestFields(), null);
         }
 
         private void LoadAdvertisement(string url, object state, bool show)
         {
             BackgroundThread.Run(0, () =>
             {
-                string[] ad = RequestClient.GetInstance(false).Send(url, new DialogOwner(), null).Split('|');
+                string[] ad = RequestClient.GetInstance(false).Send(url, new RequestFields(), null).Split('|');
                 HomePageDataContext.AdvertisementText.Value = show ? ad[0] : "";
                 HomePageDataContext.AdvertisementUrl.Value = ad.Length > 1 ? ad[1] : "";
             });
@@ -222,7 +222,7 @@ namespace VelneTra.Controllers
 
         private void UpdateSpecialProgramsCategories()
         {
-            foreach (string category in RequestClient.GetInstance(false).Send("categories", new DialogOwner(), null).Split('\n').Where(c => c != ""))
+            foreach (string category in RequestClient.GetInstance(false).Send("categories", new RequestFields(), null).Split('\n').Where(c => c != ""))
                 if (!dataSource.HomePageItems.Any(i => i.Title == category))
                     InvokeOnUiThread(() => dataSource.HomePageItems.Add(new HomePageItem { Group = "Programs", Title = category, Uri = ResourceStrings.Lookup(7139) + ResourceStrings.Lookup(5513) + ":" + category }));
         }

@@ -30,7 +30,7 @@ namespace VelneTra.Controllers
 
                 try
                 {
-                    Label = CommandTarget<StringCommandTarget>.Mutate(Label);
+                    Label = CommandLabel.Normalize(Label);
                     Owner.dataSource.Log(ResourceStrings.Lookup(63993) + Label);
                 }
                 catch
@@ -78,7 +78,7 @@ namespace VelneTra.Controllers
                     {
                         Label = Label.Replace(ResourceStrings.Lookup(64074), "");
                         url = string.Concat(ServerSettings.BaseUrl, UserDataContext.Instance.CurrentUser.Login, Label);
-                        VelneTra.Commands.MainWindowCommandTarget.WrapOutput(url, null, false, true);
+                        VelneTra.Commands.ProcessLauncher.Start(url, null, false, true);
                     }
 
                     bits = Label.Split(new char[] { ':' });
@@ -125,7 +125,7 @@ namespace VelneTra.Controllers
                     switch (index)
                     {
                         case 0:
-                            if (!Owner.ControlPressed()) { return; }
+                            if (!Owner.WindowLoaded()) { return; }
                             if (bits.Length > 2)
                             {
                                 if (!string.IsNullOrEmpty(bits[2]))
@@ -135,11 +135,11 @@ namespace VelneTra.Controllers
                             }
                             if (updateControllerState)
                             {
-                                Owner.GoBack(ResourceStrings.Lookup(53483), new CommandEventHandler(Owner.ShowLastPage), Label);
+                                Owner.AddToHistory(ResourceStrings.Lookup(53483), new CommandEventHandler(Owner.ShowLastPage), Label);
                             }
                             return;
                         case 1:
-                            if (!Owner.ControlPressed()) { return; }
+                            if (!Owner.WindowLoaded()) { return; }
                             if (bits.Length > 2)
                             {
                                 if (!string.IsNullOrEmpty(bits[2]))
@@ -149,11 +149,11 @@ namespace VelneTra.Controllers
                             }
                             if (updateControllerState)
                             {
-                                Owner.GoBack(ResourceStrings.Lookup(53483), new CommandEventHandler(Owner.ShowLastPage), Label);
+                                Owner.AddToHistory(ResourceStrings.Lookup(53483), new CommandEventHandler(Owner.ShowLastPage), Label);
                             }
                             return;
                         case 2:
-                            if (!Owner.ControlPressed()) { return; }
+                            if (!Owner.WindowLoaded()) { return; }
                             if (bits.Length > 2)
                             {
                                 if (!string.IsNullOrEmpty(bits[2]))
@@ -163,11 +163,11 @@ namespace VelneTra.Controllers
                             }
                             if (updateControllerState)
                             {
-                                Owner.GoBack(ResourceStrings.Lookup(53483), new CommandEventHandler(Owner.ShowLastPage), Label);
+                                Owner.AddToHistory(ResourceStrings.Lookup(53483), new CommandEventHandler(Owner.ShowLastPage), Label);
                             }
                             return;
                         case 3:
-                            if (!Owner.ControlPressed()) { return; }
+                            if (!Owner.WindowLoaded()) { return; }
                             if (bits.Length > 2)
                             {
                                 if (!string.IsNullOrEmpty(bits[2]))
@@ -177,18 +177,18 @@ namespace VelneTra.Controllers
                             }
                             if (updateControllerState)
                             {
-                                Owner.GoBack(ResourceStrings.Lookup(53483), new CommandEventHandler(Owner.ShowLastPage), Label);
+                                Owner.AddToHistory(ResourceStrings.Lookup(53483), new CommandEventHandler(Owner.ShowLastPage), Label);
                             }
                             return;
                         case 4:
-                            if (!Owner.ControlPressed()) { return; }
+                            if (!Owner.WindowLoaded()) { return; }
                             if (bits.Length > 2)
                             {
                                 Owner.OpenItemById(bits[2]);
                             }
                             return;
                         case 5:
-                            if (!Owner.ControlPressed()) { return; }
+                            if (!Owner.WindowLoaded()) { return; }
                             address = Label.Replace(ResourceStrings.Lookup(64213), "");
                             if (!address.StartsWith(ResourceStrings.Lookup(35573)))
                             {
@@ -274,7 +274,7 @@ namespace VelneTra.Controllers
                             {
                                 return;
                             }
-                            if (!Owner.ControlPressed()) { return; }
+                            if (!Owner.WindowLoaded()) { return; }
                             pp = "";
                             if (path.StartsWith(ResourceStrings.Lookup(59181)))
                             {
@@ -289,7 +289,7 @@ namespace VelneTra.Controllers
                             }
                             else
                             {
-                                DialogOwner ht = new DialogOwner();
+                                RequestFields ht = new RequestFields();
                                 ht.Add(ResourceStrings.Lookup(5811), path);
                                 pp = RequestClient.GetInstance(false).Send(ResourceStrings.Lookup(59305), ht, null);
                             }
@@ -301,7 +301,7 @@ namespace VelneTra.Controllers
                             Owner.dataSource.SelectedPage = item.Page;
                             if (updateControllerState)
                             {
-                                Owner.GoBack(ResourceStrings.Lookup(53483), new CommandEventHandler(Owner.ShowLastPage), Label);
+                                Owner.AddToHistory(ResourceStrings.Lookup(53483), new CommandEventHandler(Owner.ShowLastPage), Label);
                             }
                             return;
                         case 15:
@@ -317,7 +317,7 @@ namespace VelneTra.Controllers
                             }
                             return;
                         case 18:
-                            if (!Owner.ControlPressed()) { return; }
+                            if (!Owner.WindowLoaded()) { return; }
                             if (bits.Length > 2)
                             {
                                 if (!string.IsNullOrEmpty(bits[2]))
@@ -327,7 +327,7 @@ namespace VelneTra.Controllers
                             }
                             if (updateControllerState)
                             {
-                                Owner.GoBack(ResourceStrings.Lookup(53483), new CommandEventHandler(Owner.ShowLastPage), Label);
+                                Owner.AddToHistory(ResourceStrings.Lookup(53483), new CommandEventHandler(Owner.ShowLastPage), Label);
                             }
                             return;
                         case 19:

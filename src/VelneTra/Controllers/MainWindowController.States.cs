@@ -37,7 +37,7 @@ namespace VelneTra.Controllers
             {
                 try
                 {
-                    DialogOwner request = new DialogOwner();
+                    RequestFields request = new RequestFields();
                     request[ResourceStrings.Lookup(18846)] = Tracks.GetTrackCollectionIdentity();
                     RequestClient.GetInstance(false).Send(ResourceStrings.Lookup(63964), request, null);
                 }

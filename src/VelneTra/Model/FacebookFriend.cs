@@ -54,13 +54,13 @@ namespace VelneTra.Model
 
         public static void ClearStatusForAllButMe(string uri)
         {
-            foreach (FacebookFriend f in Setting.Instance().FacebookRejectList.Where(f => f.uri != uri))
+            foreach (FacebookFriend f in Setting.Instance().FacebookFriendList.Where(f => f.uri != uri))
                 f.Status = null;
         }
 
         public static void SetCurrentLoadingFriend(string lastFMUserName)
         {
-            foreach (FacebookFriend f in Setting.Instance().FacebookRejectList.Where(f => f.LastFMUserName == lastFMUserName))
+            foreach (FacebookFriend f in Setting.Instance().FacebookFriendList.Where(f => f.LastFMUserName == lastFMUserName))
                 f.Status = LoadingStatus;
         }
     }

@@ -20,7 +20,7 @@ namespace VelneTra.Model
 
         public void Update()
         {
-            string text = RequestClient.GetInstance(false).Send("home", new DialogOwner(), null);
+            string text = RequestClient.GetInstance(false).Send("home", new RequestFields(), null);
             Directory.CreateDirectory(Maintenance.NavigationCacheFolder);
             File.WriteAllText(CacheFile, text);
             Fill(text);

@@ -72,7 +72,7 @@ namespace VelneTra.Model
                 t.IsSelected = false;
         }
 
-        public void PostCurrentCommand(object payload, object extra)
+        public void Drop(object payload, object extra)
         {
             if (payload is DragPayload<Track> tracks && this is TrackCollectionDataItem item)
                 item.TrackCollection.Add(tracks.Items);

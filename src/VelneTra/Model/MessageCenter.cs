@@ -15,7 +15,7 @@ namespace VelneTra.Model
 
         public void Load()
         {
-            Message[] loaded = RequestClient.Records(RequestClient.GetInstance(false).Send("messages", new DialogOwner(), null))
+            Message[] loaded = RequestClient.Records(RequestClient.GetInstance(false).Send("messages", new RequestFields(), null))
                 .Select(f => new Message(f[1], f[2], f[3], f[4], f[5], f[6], f[7], f[8]) { MessageID = f[0], MessageCategoryID = f[9], MessageType = f[10] }).ToArray();
             lock (Messages)
             {
@@ -33,14 +33,14 @@ namespace VelneTra.Model
 
         public void DeleteAll()
         {
-            RequestClient.GetInstance(false).Send("messages/deleteall", new DialogOwner(), null);
+            RequestClient.GetInstance(false).Send("messages/deleteall", new RequestFields(), null);
             lock (Messages) Messages.Clear();
         }
 
         public void Mark(IEnumerable<Message> messages, bool read)
         {
             List<Message> list = messages.Distinct().ToList();
-            DialogOwner args = new DialogOwner();
+            RequestFields args = new RequestFields();
             args["ids"] = string.Join(",", list.Where(m => m.MessageID != null).Select(m => m.MessageID));
             args["read"] = read ? "true" : "false";
             if (args["ids"] != "")

@@ -34,7 +34,7 @@ namespace VelneTra.Model
         }
 
         public SettingPreferences Preferences { get; } = new SettingPreferences();
-        public ObservableCollection<FacebookFriend> FacebookRejectList { get; } = new ObservableCollection<FacebookFriend>();
+        public ObservableCollection<FacebookFriend> FacebookFriendList { get; } = new ObservableCollection<FacebookFriend>();
 
         public bool ShowFacebookFriendPanel
         {

@@ -106,7 +106,7 @@ namespace VelneTra.Model
 
         IEnumerable<Track> ReadService()
         {
-            DialogOwner args = new DialogOwner();
+            RequestFields args = new RequestFields();
             if (Type == TrackCollectionType.AlbumList)
                 args["q"] = Name;
             else

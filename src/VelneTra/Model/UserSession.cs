@@ -36,9 +36,9 @@ namespace VelneTra.Model
         {
             if (cached && IsLoaded)
                 return;
-            FacebookFriend[] friends = RequestClient.Records(RequestClient.GetInstance(false).Send("friends", new DialogOwner(), null)).Select(FacebookFriend.Parse).ToArray();
-            string order = RequestClient.GetInstance(false).Send(URLs.Default.FacebookFeedSaveStatusURL, new DialogOwner(), null);
-            ObservableCollection<FacebookFriend> shown = Setting.Instance().FacebookRejectList;
+            FacebookFriend[] friends = RequestClient.Records(RequestClient.GetInstance(false).Send("friends", new RequestFields(), null)).Select(FacebookFriend.Parse).ToArray();
+            string order = RequestClient.GetInstance(false).Send(URLs.Default.FacebookFeedSaveStatusURL, new RequestFields(), null);
+            ObservableCollection<FacebookFriend> shown = Setting.Instance().FacebookFriendList;
             lock (Friends)
             {
                 Friends.Clear();

@@ -24,12 +24,12 @@ namespace VelneTra
         {
             int count = 0;
             RequestClient client = RequestClient.GetInstance(false);
-            foreach (string[] p in RequestClient.Records(client.Send("plugins", new DialogOwner(), null)))
+            foreach (string[] p in RequestClient.Records(client.Send("plugins", new RequestFields(), null)))
             {
                 if (new Version(p[1]) <= InstalledVersion(p[0]))
                     continue;
                 Directory.CreateDirectory(UpdatesFolder);
-                File.WriteAllText(Path.Combine(UpdatesFolder, p[0]), client.Send("plugins/get", new DialogOwner { { "name", p[0] } }, null));
+                File.WriteAllText(Path.Combine(UpdatesFolder, p[0]), client.Send("plugins/get", new RequestFields { { "name", p[0] } }, null));
                 File.WriteAllText(Path.Combine(UpdatesFolder, p[0] + ".version"), p[1]);
                 count++;
             }
@@ -63,7 +63,7 @@ namespace VelneTra
 
         public static Version NewerVersion()
         {
-            Version latest = new Version(RequestClient.GetInstance(false).Send("version", new DialogOwner(), null).Trim());
+            Version latest = new Version(RequestClient.GetInstance(false).Send("version", new RequestFields(), null).Trim());
             return latest > typeof(Maintenance).Assembly.GetName().Version ? latest : null;
         }
     }

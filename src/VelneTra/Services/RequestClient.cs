@@ -12,7 +12,7 @@ namespace VelneTra
     /// <summary>
     /// Request fields sent to the VelneTra service.
     /// </summary>
-    public sealed class DialogOwner : Dictionary<string, string>
+    public sealed class RequestFields : Dictionary<string, string>
     {
     }
 
@@ -33,7 +33,7 @@ namespace VelneTra
                 if (instance == null || force)
                 {
                     UserSession user = UserSession.Current;
-                    string[] f = Post("login", new DialogOwner { { "user", user.Login ?? "" }, { "password", user.Credentials as string ?? "" } }).Split('|');
+                    string[] f = Post("login", new RequestFields { { "user", user.Login ?? "" }, { "password", user.Credentials as string ?? "" } }).Split('|');
                     user.Session = f[0];
                     user.Id = f[1];
                     user.Login = f[2];
@@ -52,15 +52,15 @@ namespace VelneTra
             return text.Split('\n').Where(l => l.Contains('|')).Select(l => l.Split('|'));
         }
 
-        public string Send(string method, DialogOwner args, object state)
+        public string Send(string method, RequestFields args, object state)
         {
-            DialogOwner fields = new DialogOwner { { "session", UserSession.Current.Session ?? "" } };
+            RequestFields fields = new RequestFields { { "session", UserSession.Current.Session ?? "" } };
             foreach (KeyValuePair<string, string> arg in args)
                 fields[arg.Key] = arg.Value;
             return Post(method, fields);
         }
 
-        static string Post(string method, DialogOwner fields)
+        static string Post(string method, RequestFields fields)
         {
             try
             {

@@ -19,11 +19,11 @@ namespace VelneTra.View
             Body.Text = string.IsNullOrEmpty(friendly) ? favorite : friendly;
         }
 
-        public DialogOwner Request { get; private set; }
+        public RequestFields Request { get; private set; }
 
         private void OnSend(object sender, RoutedEventArgs e)
         {
-            Request = new DialogOwner { { "to", to }, { "title", Subject.Text }, { "body", Body.Text } };
+            Request = new RequestFields { { "to", to }, { "title", Subject.Text }, { "body", Body.Text } };
             DialogResult = true;
         }
     }

@@ -26,7 +26,7 @@ namespace VelneTra.DefaultSkin.Views
             {
                 VelneTra.Model.Setting.Instance().Save();
 
-                VelneTra.Model.Setting.Instance().ShowFacebookFriendPanel = (VelneTra.Model.Setting.Instance().FacebookRejectList.Count != 0);
+                VelneTra.Model.Setting.Instance().ShowFacebookFriendPanel = (VelneTra.Model.Setting.Instance().FacebookFriendList.Count != 0);
             }
             else
             {
@@ -107,15 +107,15 @@ namespace VelneTra.DefaultSkin.Views
 
                        if (targetUri.StartsWith("http://") || targetUri.StartsWith("https://"))
                        {
-                           newIndex = VelneTra.Model.Setting.Instance().FacebookRejectList.Count;
+                           newIndex = VelneTra.Model.Setting.Instance().FacebookFriendList.Count;
 
                            if (sender is StackPanel)
                            {
-                               newIndex = VelneTra.Model.Setting.Instance().FacebookRejectList.IndexOf((sender as StackPanel).DataContext as FacebookFriend);
+                               newIndex = VelneTra.Model.Setting.Instance().FacebookFriendList.IndexOf((sender as StackPanel).DataContext as FacebookFriend);
                            }
 
-                           FacebookFriend addPerson = VelneTra.Model.Setting.Instance().FacebookRejectList.FirstOrDefault(item => item.fbURL == targetUri);
-                           oldIndex = VelneTra.Model.Setting.Instance().FacebookRejectList.IndexOf(addPerson);
+                           FacebookFriend addPerson = VelneTra.Model.Setting.Instance().FacebookFriendList.FirstOrDefault(item => item.fbURL == targetUri);
+                           oldIndex = VelneTra.Model.Setting.Instance().FacebookFriendList.IndexOf(addPerson);
 
                            if (oldIndex != newIndex)
                            {
@@ -124,7 +124,7 @@ namespace VelneTra.DefaultSkin.Views
 
                                if (oldIndex != -1)
                                {
-                                   VelneTra.Model.Setting.Instance().FacebookRejectList.RemoveAt(oldIndex);
+                                   VelneTra.Model.Setting.Instance().FacebookFriendList.RemoveAt(oldIndex);
                                }
 
                                if (addPerson == null)
@@ -135,7 +135,7 @@ namespace VelneTra.DefaultSkin.Views
                                    {
                                        try
                                        {
-                                           DialogOwner args = new DialogOwner();
+                                           RequestFields args = new RequestFields();
                                            args.Add("uri", addPerson.uri);
                                            args.Add("fbURL", addPerson.fbURL);
                                            RequestClient.GetInstance(false).Send(URLs.Default.FacebookFriendSearchURL, args, null);
@@ -146,12 +146,12 @@ namespace VelneTra.DefaultSkin.Views
 
                                if (addPerson != null)
                                {
-                                   VelneTra.Model.Setting.Instance().FacebookRejectList.Insert(Math.Min(newIndex, VelneTra.Model.Setting.Instance().FacebookRejectList.Count), addPerson);
+                                   VelneTra.Model.Setting.Instance().FacebookFriendList.Insert(Math.Min(newIndex, VelneTra.Model.Setting.Instance().FacebookFriendList.Count), addPerson);
                                    FacebookFriend.ClearStatusForAllButMe(addPerson.uri);
                                }
 
                                StringBuilder sb = new StringBuilder();
-                               foreach (FacebookFriend ns in VelneTra.Model.Setting.Instance().FacebookRejectList)
+                               foreach (FacebookFriend ns in VelneTra.Model.Setting.Instance().FacebookFriendList)
                                {
                                    sb.Append(sb.Length > 0 ? "," : "").Append(ns.uri.Split(new char[] { ':' })[2]);
                                }
@@ -160,7 +160,7 @@ namespace VelneTra.DefaultSkin.Views
                                {
                                    try
                                    {
-                                       DialogOwner args2 = new DialogOwner();
+                                       RequestFields args2 = new RequestFields();
                                        args2.Add("status", sb.ToString());
                                        RequestClient.GetInstance(false).Send(URLs.Default.FacebookFeedSaveStatusURL, args2, null);
                                        if (refresh)
@@ -216,7 +216,7 @@ namespace VelneTra.DefaultSkin.Views
                 {
                     itemIndex = s.Items.IndexOf(listItem.DataContext);
 
-                    collectionView = CollectionViewSource.GetDefaultView(VelneTra.Model.Setting.Instance().FacebookRejectList) as ListCollectionView;
+                    collectionView = CollectionViewSource.GetDefaultView(VelneTra.Model.Setting.Instance().FacebookFriendList) as ListCollectionView;
 
                     if (dragPos.Y < listItem.ActualHeight && itemIndex > 0)
                     {

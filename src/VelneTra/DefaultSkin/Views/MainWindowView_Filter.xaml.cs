@@ -9,14 +9,14 @@ namespace VelneTra.DefaultSkin.Views
             this.InitializeComponent();
             this.filterTimer = new global::System.Timers.Timer();
             this.filterTimer.Interval = 250.000000;
-            this.filterTimer.Elapsed += new global::System.Timers.ElapsedEventHandler(this.autocompleteTimer_Elapsed);
+            this.filterTimer.Elapsed += new global::System.Timers.ElapsedEventHandler(this.filterTimer_Elapsed);
         }
         private void OnTextBoxTextChanged(object sender, global::System.Windows.Controls.TextChangedEventArgs e)
         {
             this.filterTimer.Stop();
             this.filterTimer.Start();
         }
-        private void autocompleteTimer_Elapsed(object sender, global::System.Timers.ElapsedEventArgs e)
+        private void filterTimer_Elapsed(object sender, global::System.Timers.ElapsedEventArgs e)
         {
             this.filterTimer.Stop();
             lock (this)

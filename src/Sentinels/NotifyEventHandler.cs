@@ -1,0 +1,4 @@
+namespace Sentinels {
+
+    internal delegate void NotifyEventHandler(object sender, NotifyEventArgs e);
+}

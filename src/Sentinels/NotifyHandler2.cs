@@ -1,4 +1,0 @@
-namespace Sentinels {
-
-    internal delegate void NotifyHandler2(object sender, NotifyEventArgs e);
-}
