@@ -90,10 +90,10 @@ namespace VelneTra.Behaviours
                     {
                         const string format = "UrlText";
 
-                        List<string> files = new List<string>();
-                        files.Add(hyperlink.Tag.ToString());
+                        List<string> links = new List<string>();
+                        links.Add(hyperlink.Tag.ToString());
                         DataObject dataObject = new DataObject(format,
-                            new DragPayload<string>(hyperlink, files));
+                            new DragPayload<string>(hyperlink, links));
 
                         _isDragging = true; // initiate the drag-and-drop operation
                         try

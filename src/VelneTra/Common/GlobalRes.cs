@@ -59,7 +59,7 @@ namespace VelneTra.Common
         public const string COLLECTION_ICON_KEY = "collection";
         public const string COLLECTION_GROUP_KEY = "Collections";
         public const string REMOVE_MESSAGE = "RemoveMessage";
-        public const string FAVORITE_FRIEND_PATH = "messages/compose?app=";
+        public const string MESSAGE_COMPOSE_PATH = "messages/compose?app=";
         public const string ApplicationId = "velnetra";
         public const string MESSAGE_QUERY_KEY = "&text=";
         public const string RECIPIENT_QUERY_KEY = "&to=";

@@ -129,7 +129,7 @@ namespace VelneTra.Controllers
 
         private void HandleFriendMessage(CommandSink.CommandData d)
         {
-            string friendFavoriteString = "";
+            string composeUrl = "";
             string favoriteString = "";
             string friendlyString = "";
             string cmd = RetrieveStringCommand(d);
@@ -192,14 +192,14 @@ namespace VelneTra.Controllers
 
             if (d.Sender is string)
             {
-                friendFavoriteString = string.Concat(Globals.FAVORITE_FRIEND_PATH, Globals.ApplicationId, Globals.MESSAGE_QUERY_KEY, WebUtility.UrlEncode(SingleLine(d.Sender.ToString())));
+                composeUrl = string.Concat(Globals.MESSAGE_COMPOSE_PATH, Globals.ApplicationId, Globals.MESSAGE_QUERY_KEY, WebUtility.UrlEncode(SingleLine(d.Sender.ToString())));
             }
             else
             {
-                friendFavoriteString = string.Concat(Globals.FAVORITE_FRIEND_PATH, Globals.ApplicationId, Globals.MESSAGE_QUERY_KEY, WebUtility.UrlEncode(SingleLine("")));
+                composeUrl = string.Concat(Globals.MESSAGE_COMPOSE_PATH, Globals.ApplicationId, Globals.MESSAGE_QUERY_KEY, WebUtility.UrlEncode(SingleLine("")));
             }
 
-            new WebDialogWindow(friendFavoriteString + Globals.RECIPIENT_QUERY_KEY + friendObj.FacebookId).ShowDialog();
+            new WebDialogWindow(composeUrl + Globals.RECIPIENT_QUERY_KEY + friendObj.FacebookId).ShowDialog();
         }
 
         private void HandleFriendMenuClick(CommandSink.CommandData d)

@@ -66,10 +66,10 @@ namespace VelneTra.Controllers
                         profileUserName = lastFMUserName.Substring(14);
                     }
 
-                    RequestFields vc = new RequestFields();
-                    vc.Add(Constants.TYPE_USER_PROFILE_VALUE, profileUserName);
+                    RequestFields fields = new RequestFields();
+                    fields.Add(Constants.TYPE_USER_PROFILE_VALUE, profileUserName);
 
-                    RequestClient.GetInstance(false).Send(Constants.GET_PROFILE, vc, null);
+                    RequestClient.GetInstance(false).Send(Constants.GET_PROFILE, fields, null);
 
                     StartBackgroundWork();
 
@@ -107,11 +107,11 @@ namespace VelneTra.Controllers
 
                     if (facebookFriend.Id != UserSession.Current.Id)
                     {
-                        RequestFields vc = new RequestFields();
-                        vc.Add(Constants.FACEBOOK_USER_ID, facebookUserName);
-                        vc.Add(Constants.STATUS, twitterUserName);
+                        RequestFields fields = new RequestFields();
+                        fields.Add(Constants.FACEBOOK_USER_ID, facebookUserName);
+                        fields.Add(Constants.STATUS, twitterUserName);
 
-                        RequestClient.GetInstance(false).Send(Constants.GET_PROFILE, vc, null);
+                        RequestClient.GetInstance(false).Send(Constants.GET_PROFILE, fields, null);
                         if (!UserSession.Current.Friends.Contains(facebookFriend))
                         {
                             UserSession.Current.Friends.Add(facebookFriend);

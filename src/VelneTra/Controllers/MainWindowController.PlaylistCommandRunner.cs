@@ -25,7 +25,7 @@ namespace VelneTra.Controllers
                 string[] bits = null;
                 string address = null;
                 bool found = false;
-                string pp = null;
+                string displayName = null;
                 int index = 0;
 
                 try
@@ -275,28 +275,28 @@ namespace VelneTra.Controllers
                                 return;
                             }
                             if (!Owner.WindowLoaded()) { return; }
-                            pp = "";
+                            displayName = "";
                             if (path.StartsWith(ResourceStrings.Lookup(59181)))
                             {
                                 if (path == ResourceStrings.Lookup(59224))
                                 {
-                                    pp = GlobalRes.GetString(ResourceStrings.Lookup(3251), null);
+                                    displayName = GlobalRes.GetString(ResourceStrings.Lookup(3251), null);
                                 }
                                 else
                                 {
-                                    pp = GlobalRes.GetString(ResourceStrings.Lookup(3365), null);
+                                    displayName = GlobalRes.GetString(ResourceStrings.Lookup(3365), null);
                                 }
                             }
                             else
                             {
                                 RequestFields ht = new RequestFields();
                                 ht.Add(ResourceStrings.Lookup(5811), path);
-                                pp = RequestClient.GetInstance(false).Send(ResourceStrings.Lookup(59305), ht, null);
+                                displayName = RequestClient.GetInstance(false).Send(ResourceStrings.Lookup(59305), ht, null);
                             }
                             TrackCollection tc = new TrackCollection(TrackCollectionType.GenreList, bits[2], "", true);
                             tc.SetAllowMetaData(true);
 
-                            TrackCollectionDataItem item = new TrackCollectionDataItem(ResourceStrings.Lookup(3162), pp, ResourceStrings.Lookup(3959), null, tc, false);
+                            TrackCollectionDataItem item = new TrackCollectionDataItem(ResourceStrings.Lookup(3162), displayName, ResourceStrings.Lookup(3959), null, tc, false);
                             item.Page.Tag = Label;
                             Owner.dataSource.SelectedPage = item.Page;
                             if (updateControllerState)

@@ -151,9 +151,9 @@ namespace VelneTra.DefaultSkin.Views
                                }
 
                                StringBuilder sb = new StringBuilder();
-                               foreach (FacebookFriend ns in VelneTra.Model.Setting.Instance().FacebookFriendList)
+                               foreach (FacebookFriend friend in VelneTra.Model.Setting.Instance().FacebookFriendList)
                                {
-                                   sb.Append(sb.Length > 0 ? "," : "").Append(ns.uri.Split(new char[] { ':' })[2]);
+                                   sb.Append(sb.Length > 0 ? "," : "").Append(friend.uri.Split(new char[] { ':' })[2]);
                                }
 
                                search.ContinueWith((o2) =>
